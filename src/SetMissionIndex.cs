@@ -1,0 +1,15 @@
+using System;
+using UnityEngine;
+using System.Runtime.CompilerServices;
+/// <summary>
+/// Only carries a mission index for other code to read; Awake does nothing.
+/// </summary>
+[Serializable]
+public class SetMissionIndex : MonoBehaviour
+{
+    public int missionIndex;
+
+    public override void Awake()
+    {
+    }
+}
