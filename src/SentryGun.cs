@@ -52,24 +52,24 @@ public class SentryGun : MonoBehaviour
         type = 1;
     }
 
-    public override void SetGunType(int t)
+    public virtual void SetGunType(int t)
     {
         type = t;
     }
 
-    public override int GetGunType()
+    public virtual int GetGunType()
     {
         return type;
     }
 
-    public override void SetSpot(GameObject s)
+    public virtual void SetSpot(GameObject s)
     {
         spot = s;
         addUpgrade = ((Spot)spot.GetComponent(typeof(Spot))).upgrade;
         PrintStats();
     }
 
-    public override int GetUpgrade()
+    public virtual int GetUpgrade()
     {
         if (!autoAim)
         {
@@ -82,7 +82,7 @@ public class SentryGun : MonoBehaviour
     /// -1 means no upgrade is offered. Auto-aim is offered only to turning turrets that lack it,
     /// and only once Upgrade38 is owned.
     /// </summary>
-    public override int GetUpgradePrice()
+    public virtual int GetUpgradePrice()
     {
         if (!autoAim && !tesla && !laser)
         {
@@ -94,7 +94,7 @@ public class SentryGun : MonoBehaviour
         return -1;
     }
 
-    public override bool ShowRotateText()
+    public virtual bool ShowRotateText()
     {
         int num;
         if (!tesla && !laser && !autoAim)
@@ -108,7 +108,7 @@ public class SentryGun : MonoBehaviour
         return num != 0;
     }
 
-    public override void Upgrade()
+    public virtual void Upgrade()
     {
         if (!autoAim)
         {
@@ -119,27 +119,27 @@ public class SentryGun : MonoBehaviour
         PrintStats();
     }
 
-    public override void SetPrice(int i)
+    public virtual void SetPrice(int i)
     {
         price = i;
     }
 
-    public override void SetSoldierText(TextMesh s)
+    public virtual void SetSoldierText(TextMesh s)
     {
         soldierText = s;
     }
 
-    public override void SetSoldierTextData(TextMesh s)
+    public virtual void SetSoldierTextData(TextMesh s)
     {
         soldierTextData = s;
     }
 
-    public override void SetSoldierMenu(GameObject go)
+    public virtual void SetSoldierMenu(GameObject go)
     {
         soldierMenu = (SoldierMenu)go.GetComponent(typeof(SoldierMenu));
     }
 
-    public override void Awake()
+    public virtual void Awake()
     {
         range = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("range_circle"), transform.position + Vector3.up, Quaternion.identity);
         range.transform.parent = transform;
@@ -164,7 +164,7 @@ public class SentryGun : MonoBehaviour
         }
     }
 
-    public override void Init()
+    public virtual void Init()
     {
         GameObject gameObject = GameObject.Find("Team");
         if (gameObject)
@@ -175,11 +175,11 @@ public class SentryGun : MonoBehaviour
         }
     }
 
-    public override void GrenadeRange(bool v)
+    public virtual void GrenadeRange(bool v)
     {
     }
 
-    public override void Select(bool v)
+    public virtual void Select(bool v)
     {
         range.SetActive(v);
         if (v)
@@ -196,7 +196,7 @@ public class SentryGun : MonoBehaviour
         }
     }
 
-    public override int GetSellPrice()
+    public virtual int GetSellPrice()
     {
         // Half the price before the last wave (300 gives 150), and a flat 20 during it.
         if (!MissionManager.LastWave())
@@ -206,7 +206,7 @@ public class SentryGun : MonoBehaviour
         return 20;
     }
 
-    public override void PrintStats()
+    public virtual void PrintStats()
     {
         soldierText.text = Boo.Lang.Runtime.RuntimeServices.op_Addition(Trl.Get(myName), "\n");
         if (autoAim)
@@ -255,7 +255,7 @@ public class SentryGun : MonoBehaviour
     /// Turns only when the same point, within a squared distance of 2, is given twice in a row. The
     /// first call only records it and returns false.
     /// </summary>
-    public override bool SetTarget(Vector3 pos)
+    public virtual bool SetTarget(Vector3 pos)
     {
         int num;
         if (laser || tesla)
@@ -279,7 +279,7 @@ public class SentryGun : MonoBehaviour
         return num != 0;
     }
 
-    public override float GetDamage()
+    public virtual float GetDamage()
     {
         float num = 1f;
 
@@ -312,7 +312,7 @@ public class SentryGun : MonoBehaviour
     }
 
 
-    public override float GetAngle()
+    public virtual float GetAngle()
     {
         if (!(tesla || laser))
         {
@@ -321,7 +321,7 @@ public class SentryGun : MonoBehaviour
         return 0;
     }
 
-    public override void SetAngle(float a)
+    public virtual void SetAngle(float a)
     {
         if (tesla || laser)
         {
@@ -335,7 +335,7 @@ public class SentryGun : MonoBehaviour
         }
     }
 
-    public override IEnumerator Shoot(GameObject pTarget)
+    public virtual IEnumerator Shoot(GameObject pTarget)
     {
         if (pTarget == null)
         {
@@ -384,7 +384,7 @@ public class SentryGun : MonoBehaviour
         busy = false;
     }
 
-    public override IEnumerator Delay()
+    public virtual IEnumerator Delay()
     {
         if (autoAim)
         {
@@ -411,11 +411,11 @@ public class SentryGun : MonoBehaviour
         busy = false;
     }
 
-    public override void UpdateInfo()
+    public virtual void UpdateInfo()
     {
     }
 
-    public override void Update()
+    public virtual void Update()
     {
         float num;
         int num2;
@@ -492,11 +492,11 @@ public class SentryGun : MonoBehaviour
         }
     }
 
-    public override void Sell()
+    public virtual void Sell()
     {
     }
 
-    public override float GetFreezeTime()
+    public virtual float GetFreezeTime()
     {
         // A value below 1 means not yet worked out. After the first call it is at least 4, so the
         // upgrade checks and freezeRange are set only once.

@@ -9,7 +9,7 @@ public class SetMissionIndex : MonoBehaviour
 {
     public int missionIndex;
 
-    public override void Awake()
+    public virtual void Awake()
     {
     }
 }

@@ -44,7 +44,7 @@ public class SetupSoldier : MonoBehaviour
     /// Only the highest owned health upgrade applies, and the result is truncated. Example: HP 75
     /// with Upgrade205 gives 112; HP 100 with Upgrade228 gives 220.
     /// </summary>
-    public override int GetHP()
+    public virtual int GetHP()
     {
         float num = 1f;
         if (SaveWrapper.HasKey("Upgrade229"))

@@ -1,0 +1,6 @@
+public static class AntiCheat
+{
+	public static void Initialize()
+	{
+	}
+}
