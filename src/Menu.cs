@@ -65,8 +65,6 @@ public class Menu : MonoBehaviour
 	
 	public virtual void Switch2D3D()
 	{
-        // Whichever tilt is chosen here is overwritten with 0 below, so this menu always ends up
-        // flat.
         if(MUI_data.Get(7))
         {
 			int value = 335;
@@ -77,9 +75,6 @@ public class Menu : MonoBehaviour
 			int value = 0;
 			transform.localEulerAngles = new Vector3(value, transform.localEulerAngles.y, transform.localEulerAngles.z);
         }
-
-		int newValue = 0;
-		transform.localEulerAngles = new Vector3(newValue, transform.localEulerAngles.y, transform.localEulerAngles.z);
 
 		UpdateButtons();
 	}

@@ -67,4 +67,75 @@ public class MainMenuTests : Scene
 		Engine.Run(0.4f);
 		Assert.True(Application.isQuitting);
 	}
+
+	static TextMesh Label(string key, bool active)
+	{
+		GameObject go = Make("Label", typeof(TextMesh));
+		go.SetActive(active);
+		go.AddComponent<Trl>().key = key;
+		return go.GetComponent<TextMesh>();
+	}
+
+	[Fact]
+	public void SetLanguageRetranslatesEveryLabelAndRewrapsTextAreas()
+	{
+		PlayerPrefs.SetString("locPL", "tCash=Gotowka\ntLong=jeden dwa trzy cztery piec szesc siedem osiem");
+		TextMesh shown = Label("tCash", true);
+		TextMesh hidden = Label("tCash", false);
+		TextMesh area = Label("tLong", false);
+		area.gameObject.AddComponent<MUI_setup_TextArea>().lineLength = 20;
+		Engine.Step();
+
+		menu.SendMessage("SetLanguage", 1);
+		Assert.Equal("PL", Trl.ID());
+		Assert.Equal("Gotowka", shown.text);
+		Assert.Equal("Gotowka", hidden.text);
+		Assert.Equal("jeden dwa trzy\ncztery piec szesc\nsiedem osiem", area.text);
+
+		menu.SendMessage("SetLanguage", 9);
+		Assert.Equal("EN", Trl.ID());
+		Assert.Equal("Cash", hidden.text);
+	}
+
+	[Theory]
+	[InlineData("LoadSetLanguage", "languageSelect")]
+	[InlineData("StartSettings", "languageSelect")]
+	[InlineData("StartGetMoney", "getMoney")]
+	[InlineData("Leaderboards", "leaderboards")]
+	[InlineData("Cloud", "ImportExport")]
+	public void ButtonsLoadTheirLevels(string button, string level)
+	{
+		menu.SendMessage(button);
+		Engine.Run(0.4f);
+		Assert.Equal(level, Application.loadedLevelName);
+	}
+
+	[Fact]
+	public void SaveSettingsWritesTheSettingsAndBookLinkOpensItsAddress()
+	{
+		PlayerPrefs.SetInt("MUI_data7", 0);
+		menu.SendMessage("SaveSettings");
+		Assert.Contains("MUI_data7", System.IO.File.ReadAllText(PlayerPrefs.FilePath));
+
+		menu.SendMessage("OpenBookLink");
+		Assert.Equal("https://books.example/details?id=book-placeholder", Assert.Single(Application.openedURLs));
+	}
+
+	[Theory]
+	[InlineData(null, false, true)]
+	[InlineData(0, false, false)]
+	[InlineData(42, true, false)]
+	public void SteamAppButtonsFollowTheStoredAppId(int? appId, bool showApp, bool showHelp)
+	{
+		if (appId.HasValue) PlayerPrefs.SetInt("SteamAppId", appId.Value);
+		GameConditionResult app = new GameConditionResult();
+		GameConditionResult help = new GameConditionResult();
+		menu.SendMessage("GameCondition_CanShowSteamAppButton", app);
+		menu.SendMessage("GameCondition_CanShowHelpOnSteamButton", help);
+		menu.SendMessage("OnClickShowSteamApp");
+		Assert.Equal(showApp, app.result);
+		Assert.Equal(showHelp, help.result);
+		if (showApp) Assert.Equal("http://store.steampowered.com/app/42", Assert.Single(Application.openedURLs));
+		else Assert.Empty(Application.openedURLs);
+	}
 }

@@ -32,11 +32,12 @@ public abstract class Scene : IDisposable
 		Platform.google = false;
 		Platform.steam = true;
 		ShopManagerBase.IAPFreeBonusItem = "";
+		TranslateUpdater.versions = null;
 		Button.Unlock();
 		Trl.Init();
 	}
 
-	public void Dispose()
+	public virtual void Dispose()
 	{
 		Engine.Reset();
 		Directory.Delete(dir, true);
@@ -57,4 +58,13 @@ public abstract class Scene : IDisposable
 			System.Threading.Thread.Sleep(1);
 		}
 	}
+}
+
+// Stands where the scene has a receiver for a message the tested script sends.
+public class Recorder : MonoBehaviour
+{
+	public System.Collections.Generic.List<string> calls = new System.Collections.Generic.List<string>();
+	void Init() { calls.Add("Init"); }
+	void UpdateButtons() { calls.Add("UpdateButtons"); }
+	void Clicked(int i) { calls.Add("Clicked " + i); }
 }

@@ -25,7 +25,7 @@ namespace UnityEngine
 			foreach (GameObject g in objects.ToList()) DestroyNow(g);
 			objects.Clear(); coroutines.Clear(); doomed.Clear(); prefabs.Clear(); levels.Clear();
 			levelToLoad = null;
-			Time.Reset(); Input.Reset(); Screen.Reset(); Application.Reset(); PlayerPrefs.Reset();
+			Time.Reset(); Input.Reset(); GUI.drawn.Clear(); Screen.Reset(); Application.Reset(); PlayerPrefs.Reset();
 			Random.InitState(1);
 		}
 
@@ -309,7 +309,7 @@ namespace UnityEngine
 
 		public static string FilePath { get { return Environment.GetEnvironmentVariable("PLAYERPREFS_FILE") ?? "playerprefs.txt"; } }
 
-		internal static void Reset() { values = new Dictionary<string, object>(); }
+		internal static void Reset() { values = null; }
 
 		static Dictionary<string, object> Values
 		{
