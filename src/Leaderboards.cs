@@ -58,13 +58,13 @@ for (i=0;i<4;i++)
      if (PlayerPrefs.HasKey("lastSubmittedScore" + i)) lastScore[i] = PlayerPrefs.GetInt("lastSubmittedScore" + i);
      else lastScore[i] = 0;
 
-         // Only positive scores above the last stored one are sent; nothing in this method updates
-         // the stored value.
+         // Only positive scores above the last stored one are sent.
          if (score[i] > 0)
          if (lastScore[i] < score[i]) 
          {
 
                 MyGPGS.SubmitScore(scoreID[i], score[i]);
+                PlayerPrefs.SetInt("lastSubmittedScore" + i, (int)score[i]);
                 // Submissions are half a second apart, and the leaderboards open only once the
                 // loop ends.
                 yield return new WaitForSeconds(0.5f);

@@ -294,6 +294,7 @@ public class TeamManager : MonoBehaviour {
 			}
 		}
 		SaveWrapper.SetInt("M" + index + "DroneNum", droneNum);
+		SaveWrapper.SetInt("SaveMission" + index, 1);
 		
 		SaveWrapper.SetInt("MCash" + index, cash);
 		// MCount is memberCount. Load reads that many entries, so it must equal the number of
@@ -599,10 +600,8 @@ public class TeamManager : MonoBehaviour {
 				if (!SaveWrapper.HasKey("Upgrade28")) sbutton[16].SetActive(false);
 				if (!SaveWrapper.HasKey("Upgrade29")) sbutton[17].SetActive(false);
 				
-				// Buttons 19 and 20 are mapped in swapped order compared with their upgrade ids
-				// 230 and 231.
-				if (!UpgradeManager.Has(230)) sbutton[20].SetActive(false);
-				if (!UpgradeManager.Has(231)) sbutton[19].SetActive(false);
+				if (!UpgradeManager.Has(230)) sbutton[19].SetActive(false);
+				if (!UpgradeManager.Has(231)) sbutton[20].SetActive(false);
 				if (!UpgradeManager.Has(232)) sbutton[21].SetActive(false);
 				
 				if (!UpgradeManager.Has(238)) sbutton[22].SetActive(false);

@@ -1,4 +1,4 @@
-// Stand-in for OpenIAB (Android billing): billing is supported, the store lists the SKUs asked for, and nothing is paid unless a test marks a SKU paid.
+// Stand-in for OpenIAB (Android billing): billing is supported, the store lists the asked SKUs that its price list holds, and nothing is paid unless a test marks a SKU paid.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -45,10 +45,7 @@ namespace OnePF
 		{
 			List<SkuDetails> found = new List<SkuDetails>();
 			foreach (string sku in skus)
-			{
-				string price;
-				found.Add(new SkuDetails(sku, prices.TryGetValue(sku, out price) ? price : "$0.99"));
-			}
+				if (prices.ContainsKey(sku)) found.Add(new SkuDetails(sku, prices[sku]));
 			if (OpenIABEventManager.queryInventorySucceededEvent != null) OpenIABEventManager.queryInventorySucceededEvent(new Inventory(found));
 		}
 

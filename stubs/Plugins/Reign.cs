@@ -1,4 +1,4 @@
-// Stand-in for Reign's in-app purchases (the stores other than Android's): created at once, lists the given ids, and nothing is paid unless a test marks an id paid.
+// Stand-in for Reign's in-app purchases (the stores other than Android's): created at once, lists the given ids at the store's price (its price list, else the given one), and nothing is paid unless a test marks an id paid.
 using System.Collections.Generic;
 using System.Globalization;
 using UnityEngine;
@@ -43,7 +43,11 @@ namespace Reign
 		{
 			List<InAppPurchaseInfo> infos = new List<InAppPurchaseInfo>();
 			foreach (InAppPurchaseID id in ids)
-				infos.Add(new InAppPurchaseInfo { ID = id.ID, FormattedPrice = id.CurrencySymbol + id.Price.ToString("0.00", CultureInfo.InvariantCulture) });
+			{
+				string price;
+				if (!InAppPurchaseManager.prices.TryGetValue(id.ID, out price)) price = id.CurrencySymbol + id.Price.ToString("0.00", CultureInfo.InvariantCulture);
+				infos.Add(new InAppPurchaseInfo { ID = id.ID, FormattedPrice = price });
+			}
 			callback(infos.ToArray(), true);
 		}
 
@@ -62,9 +66,10 @@ namespace Reign
 	public static class InAppPurchaseManager
 	{
 		public static HashSet<string> paid = new HashSet<string>();
+		public static Dictionary<string, string> prices = new Dictionary<string, string>();
 		public static InAppPurchaseAPI MainInAppAPI;
 
-		public static void Reset() { paid.Clear(); MainInAppAPI = null; }
+		public static void Reset() { paid.Clear(); prices.Clear(); MainInAppAPI = null; }
 
 		public static void Init(InAppPurchaseDesc desc, InAppPurchaseCreatedCallbackMethod callback)
 		{

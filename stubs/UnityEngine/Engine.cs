@@ -153,7 +153,7 @@ namespace UnityEngine
 			if (go == null)
 			{
 				Component c = (Component)obj;
-				if (c is MonoBehaviour) { StopCoroutines(c); if (c.go.activeInHierarchy) Call(c, "OnDisable"); Call(c, "OnDestroy"); }
+				if (c is MonoBehaviour) { StopCoroutines(c); ((MonoBehaviour)c).Deactivate(); Call(c, "OnDestroy"); }
 				c.destroyed = true;
 				c.go.components.Remove(c);
 				return;
@@ -161,6 +161,8 @@ namespace UnityEngine
 			foreach (GameObject g in go.Tree().ToList())
 			{
 				StopCoroutines(g);
+				foreach (Component c in g.components.ToList())
+					if (c is MonoBehaviour) ((MonoBehaviour)c).Deactivate();
 				foreach (Component c in g.components.ToList())
 					if (c is MonoBehaviour && ((MonoBehaviour)c).awoken) Call(c, "OnDestroy");
 				foreach (Component c in g.components) c.destroyed = true;
