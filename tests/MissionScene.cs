@@ -102,6 +102,7 @@ public abstract class MissionScene : Scene
 	protected void Build(int spotCount = 4)
 	{
 		Make("Input", typeof(MUI_Input));
+		Input.mousePosition = new Vector3(Screen.width / 2, Screen.height / 2);
 		Make("Sound", typeof(AudioSource), typeof(MUI_Sound)).GetComponent<MUI_Sound>().clips = Clips();
 		Prefabs();
 		Setups();

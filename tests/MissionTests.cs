@@ -407,3 +407,211 @@ public class CashTests : MissionScene
 		Assert.False(go.transform.Find("Text").renderer.enabled);
 	}
 }
+
+public class TimeAndWindowTests : MissionScene
+{
+	public TimeAndWindowTests()
+	{
+		MissionManager.mIndexD = 5;
+		SaveWrapper.SetInt("Upgrade201", 1);
+		Build();
+	}
+
+	[Fact]
+	public void SpeedChangesStayWithinTheUnlockedSpeeds()
+	{
+		team.TimePause();
+		Assert.Equal(0, Time.timeScale);
+		team.TimePlay();
+		Assert.Equal(1, Time.timeScale);
+		for (int i = 0; i < 5; i++) team.ChangeTimeScale(1);
+		Assert.Equal(4, Time.timeScale);
+		team.ChangeTimeScale(-4);
+		Assert.Equal(0.5f, Time.timeScale);
+		team.SetTime(3);
+		Assert.Equal(2, Time.timeScale);
+	}
+
+	[Theory]
+	[InlineData("ButtonYes")]
+	[InlineData("ButtonNo")]
+	public void TheConfirmWindowPausesAndRestoresTheChosenSpeed(string answer)
+	{
+		team.cash = 5000;
+		team.SetTime(3);
+		team.SendMessage("BuyDrone");
+		Assert.Equal(0, Time.timeScale);
+		team.SendMessage(answer);
+		Assert.Equal(2, Time.timeScale);
+		Assert.False(confirmWindow.activeSelf);
+	}
+
+	[Fact]
+	public void ExitAsksAndYesEndsTheMission()
+	{
+		team.SendMessage("ExitGame");
+		Assert.Equal("Abort the mission?", confirmText.text);
+		team.SendMessage("ButtonYes");
+		Engine.Step();
+		Assert.Equal("missions", Application.loadedLevelName);
+	}
+}
+
+public class KeyAndCameraTests : MissionScene
+{
+	void Press(KbdShortcut key)
+	{
+		Input.PressKey(KeyboardShortcuts.GetKeyCode(key));
+		Engine.Step();
+		Input.ReleaseKey(KeyboardShortcuts.GetKeyCode(key));
+	}
+
+	[Fact]
+	public void AfterTheStartTheBackKeyClosesWhatIsOpenOrAsksToAbort()
+	{
+		MissionManager.mIndexD = 5;
+		Build();
+		Press(KbdShortcut.Back);
+		Assert.False(confirmWindow.activeSelf);
+		Engine.Run(2);
+		Tap(spots[0].transform.position);
+		Assert.True(spawnMenuButtons.activeSelf);
+		Press(KbdShortcut.Back);
+		Assert.False(spawnMenuButtons.activeSelf);
+		Press(KbdShortcut.Back);
+		Assert.Equal("Abort the mission?", confirmText.text);
+		Press(KbdShortcut.Back);
+		Assert.False(confirmWindow.activeSelf);
+	}
+
+	[Fact]
+	public void ShortcutKeysDoTheirActions()
+	{
+		MissionManager.mIndexD = 5;
+		Build();
+		team.cash = 1000;
+		Engine.Run(2);
+		Press(KbdShortcut.SpeedUp);
+		Assert.Equal(2, Time.timeScale);
+		Press(KbdShortcut.SpeedDown);
+		Press(KbdShortcut.Pause);
+		Assert.Equal(0, Time.timeScale);
+		Press(KbdShortcut.Pause);
+		Assert.Equal(1, Time.timeScale);
+		bool panel = team.sideMenu.activeSelf;
+		Press(KbdShortcut.ShowHidePanel);
+		Assert.NotEqual(panel, team.sideMenu.activeSelf);
+
+		Soldier s = Recruit(0);
+		Press(KbdShortcut.SwitchGrenade);
+		Assert.StartsWith("Tap where to throw the grenade.", infoText.text);
+		Press(KbdShortcut.SwitchGrenade);
+		Assert.StartsWith("Tap where to throw the molotov.", infoText.text);
+		Press(KbdShortcut.Back);
+		Assert.False(team.grenadeRangeMax.activeSelf);
+		team.Hit(s.transform.position, 1, 10);
+		Engine.Run(0.4f);
+		Press(KbdShortcut.Heal);
+		Assert.Equal(100, s.hp);
+		Press(KbdShortcut.Upgrade);
+		Assert.StartsWith("Upgrade the soldier?", confirmText.text);
+		team.SendMessage("ButtonNo");
+
+		Tap(spots[1].transform.position);
+		Press(KbdShortcut.SpawnMenu);
+		Assert.True(spawnMenuButtons.activeSelf);
+		Press(KbdShortcut.SpawnMenu);
+		Press(KbdShortcut.KeyboardHelp);
+		Assert.True(team.keyboardCustomizationWindow.activeSelf);
+		Assert.True(Window_KeyboardCustomization.openedFromShortcut);
+	}
+
+	[Fact]
+	public void DragWheelEdgeAndKeysMoveTheCameraWithinTheMapMarkers()
+	{
+		MissionManager.mIndexD = 5;
+		GameObject data = new GameObject("Data");
+		Child(data, "CameraMin").transform.position = new Vector3(5, 0, 5);
+		Child(data, "CameraMax").transform.position = new Vector3(-5, 0, -5);
+		Build();
+		Transform rig = team.transform;
+
+		Input.PressMouse(0, new Vector3(640, 360));
+		Engine.Step();
+		Input.mousePosition = new Vector3(640, 100);
+		Engine.Step();
+		Assert.Equal(-260 * 24f / 1280, rig.position.x, 3);
+		Input.mousePosition = new Vector3(640, 10000);
+		Engine.Step();
+		Input.ReleaseMouse(0);
+		Engine.Step();
+		Assert.Equal(9, rig.position.x, 3);
+
+		Input.mousePosition = new Vector3(0, 360);
+		Engine.Run(1);
+		Assert.Equal(-13, rig.position.z, 3);
+		Input.mousePosition = new Vector3(640, 360);
+		Input.PressKey(KeyboardShortcuts.GetKeyCode(KbdShortcut.ScrollRight));
+		Engine.Step();
+		Assert.Equal(-13 + 1.3f, rig.position.z, 3);
+
+		Input.scrollWheel = -1;
+		Engine.Step();
+		Assert.Equal(63.2f, team.pCamera.localEulerAngles.x, 3);
+	}
+
+	[Fact]
+	public void WithoutMarkersTheMissionBoundsHoldAndTheCameraCentresOnTheSoldier()
+	{
+		MissionManager.mIndexD = 5;
+		Build();
+		Soldier s = Recruit(3);
+		team.transform.position = new Vector3(100, 0, -100);
+		team.ClampCamera();
+		Assert.Equal(new Vector3(20, 0, -20), team.transform.position);
+		team.CenterCameraOnSoldier();
+		Assert.Equal(new Vector3(12, 0, 0), team.transform.position);
+	}
+}
+
+public class TutorialTests : MissionScene
+{
+	[Fact]
+	public void TheHintsFollowThePlayerThroughTheTutorial()
+	{
+		Build();
+		Engine.Run(5.2f);
+		Assert.Equal("Tap a spot.", infoText.text);
+		Tap(spots[0].transform.position);
+		Engine.Run(0.6f);
+		Assert.True(spawnMenuButtons.activeSelf);
+		Assert.False(infoText.gameObject.activeSelf);
+		team.SendMessage("SpawnMember", 1);
+		team.SendMessage("ButtonYes");
+		Engine.Run(0.6f);
+		Assert.Equal("Well done.", infoText.text);
+		Engine.Run(2.6f);
+		Assert.Equal("Tap another spot to move the soldier.", infoText.text);
+		Engine.Run(1);
+		Assert.Equal(100, team.GetCash());
+		Tap(spots[1].transform.position);
+		Tap(spots[1].transform.position);
+		Engine.Run(2);
+		Assert.Equal("Good.", infoText.text);
+		Engine.Run(2.6f);
+		Assert.Equal("Tap an empty spot.", infoText.text);
+		Tap(spots[2].transform.position);
+		Engine.Run(0.6f);
+		Assert.Equal("Open the recruit menu.\nKey R opens it, key F1 lists all keys.", infoText.text);
+		team.OpenCloseSpawnMenuButtons();
+		team.SendMessage("SpawnMember", 1);
+		team.SendMessage("ButtonYes");
+		Assert.Equal(0, team.GetCash());
+		Engine.Run(1.1f);
+		Assert.Equal(100, team.GetCash());
+		Assert.Equal("Your team grows.", infoText.text);
+		Engine.Run(6.5f);
+		Assert.False(team.IsTutorial());
+		Assert.True(sbutton[18].activeSelf);
+	}
+}
