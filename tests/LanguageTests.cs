@@ -32,25 +32,8 @@ public class LanguageTests : Scene
 	}
 }
 
-public class TranslateUpdaterTests : Scene
+public class TranslateUpdaterTests : ServerScene
 {
-	ContentServer server;
-
-	public TranslateUpdaterTests()
-	{
-		Directory.CreateDirectory(Path.Combine(dir, "site", "ZombieDefense"));
-		server = new ContentServer(Path.Combine(dir, "site"));
-		System.Environment.SetEnvironmentVariable("http_proxy", server.Url);
-	}
-
-	public override void Dispose()
-	{
-		server.Dispose();
-		base.Dispose();
-	}
-
-	void Serve(string file, string text) { File.WriteAllText(Path.Combine(dir, "site", "ZombieDefense", file), text); }
-
 	void RunUpdater()
 	{
 		Make("Updater", typeof(TranslateUpdater));

@@ -33,6 +33,11 @@ public abstract class Scene : IDisposable
 		Platform.steam = true;
 		ShopManagerBase.IAPFreeBonusItem = "";
 		TranslateUpdater.versions = null;
+		typeof(ShopManagerBase).GetField("realPrices", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
+		AndroidJavaObject.installedPackages.Clear();
+		ServerWWW.pendingSkuItems = "";
+		Platform.androidXiaomi = false;
+		Window_KeyboardCustomization.openedFromShortcut = false;
 		Button.Unlock();
 		Trl.Init();
 	}
@@ -60,6 +65,27 @@ public abstract class Scene : IDisposable
 	}
 }
 
+// A scene whose web requests reach a ContentServer serving the folder site/.
+public abstract class ServerScene : Scene
+{
+	protected ContentServer server;
+
+	protected ServerScene()
+	{
+		Directory.CreateDirectory(Path.Combine(dir, "site", "ZombieDefense"));
+		server = new ContentServer(Path.Combine(dir, "site"));
+		Environment.SetEnvironmentVariable("http_proxy", server.Url);
+	}
+
+	public override void Dispose()
+	{
+		server.Dispose();
+		base.Dispose();
+	}
+
+	protected void Serve(string file, string text) { File.WriteAllText(Path.Combine(dir, "site", "ZombieDefense", file), text); }
+}
+
 // Stands where the scene has a receiver for a message the tested script sends.
 public class Recorder : MonoBehaviour
 {
@@ -67,4 +93,5 @@ public class Recorder : MonoBehaviour
 	void Init() { calls.Add("Init"); }
 	void UpdateButtons() { calls.Add("UpdateButtons"); }
 	void Clicked(int i) { calls.Add("Clicked " + i); }
+	void UpdateScale() { calls.Add("UpdateScale"); }
 }
