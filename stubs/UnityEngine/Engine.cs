@@ -91,12 +91,6 @@ namespace UnityEngine
 			return c;
 		}
 
-		internal static IEnumerator Later(MonoBehaviour owner, string name, float time)
-		{
-			yield return new WaitForSeconds(time);
-			Call(owner, name);
-		}
-
 		internal static void StopCoroutines(object owner)
 		{
 			foreach (Coroutine c in coroutines.ToList())
@@ -274,7 +268,6 @@ namespace UnityEngine
 		public static bool GetKey(KeyCode k) { return held.Contains(k); }
 		public static bool GetMouseButtonDown(int b) { return mouseDown[b]; }
 		public static bool GetMouseButton(int b) { return mouseHeld[b]; }
-		public static bool GetMouseButtonUp(int b) { return mouseUp[b]; }
 		public static float GetAxis(string name) { return name == "Mouse ScrollWheel" ? scrollWheel : 0; }
 		public static int touchCount { get { return touches.Length; } }
 		public static Touch GetTouch(int i) { return touches[i]; }
@@ -289,7 +282,6 @@ namespace UnityEngine
 		public static string loadedLevelName;
 		public static bool isQuitting;
 		public static List<string> openedURLs = new List<string>();
-		public static bool isEditor { get { return false; } }
 
 		internal static void Reset() { platform = RuntimePlatform.LinuxPlayer; targetFrameRate = -1; loadedLevelName = ""; isQuitting = false; openedURLs.Clear(); }
 		static Application() { Reset(); }
@@ -333,7 +325,6 @@ namespace UnityEngine
 
 		public static bool HasKey(string key) { return Values.ContainsKey(key); }
 		public static void DeleteKey(string key) { Values.Remove(key); }
-		public static void DeleteAll() { Values.Clear(); }
 		public static void SetInt(string key, int v) { Values[key] = v; }
 		public static void SetFloat(string key, float v) { Values[key] = v; }
 		public static void SetString(string key, string v) { Values[key] = v; }
@@ -386,7 +377,6 @@ namespace UnityEngine
 	{
 		public static bool isDebugBuild { get { return true; } }
 		public static void Log(object message) { Console.WriteLine(message); }
-		public static void LogWarning(object message) { Console.WriteLine(message); }
 		public static void LogError(object message) { Console.Error.WriteLine(message); }
 	}
 }

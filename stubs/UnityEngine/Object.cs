@@ -24,10 +24,8 @@ namespace UnityEngine
 
 		public static void Destroy(Object obj) { Destroy(obj, 0); }
 		public static void Destroy(Object obj, float t) { if (!ReferenceEquals(obj, null)) Engine.ScheduleDestroy(obj, Time.time + t); }
-		public static void DestroyImmediate(Object obj) { Engine.DestroyNow(obj); }
 		public static void DontDestroyOnLoad(Object obj) { GameObject go = obj as GameObject ?? ((Component)obj).gameObject; go.transform.root.gameObject.keep = true; }
 
-		public static Object Instantiate(Object original) { return Instantiate(original, Vector3.zero, Quaternion.identity, false); }
 		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) { return Instantiate(original, position, rotation, true); }
 
 		static Object Instantiate(Object original, Vector3 position, Quaternion rotation, bool place)
@@ -244,10 +242,6 @@ namespace UnityEngine
 
 		public Coroutine StartCoroutine(IEnumerator routine) { return Engine.StartCoroutine(this, routine); }
 		public Coroutine StartCoroutine_Auto(IEnumerator routine) { return StartCoroutine(routine); }
-		public Coroutine StartCoroutine(string methodName) { return StartCoroutine((IEnumerator)Engine.FindMethod(GetType(), methodName).Invoke(this, new object[0])); }
-		public void StopAllCoroutines() { Engine.StopCoroutines(this); }
-		public void Invoke(string methodName, float time) { StartCoroutine(Engine.Later(this, methodName, time)); }
-		public void CancelInvoke() { }
 	}
 
 	public class Transform : Component, IEnumerable
@@ -267,10 +261,8 @@ namespace UnityEngine
 		public Vector3 eulerAngles { get { return euler; } set { euler = new Vector3(Mathf.Repeat(value.x, 360), Mathf.Repeat(value.y, 360), Mathf.Repeat(value.z, 360)); } }
 		public Vector3 localEulerAngles { get { return eulerAngles; } set { eulerAngles = value; } }
 		public Quaternion rotation { get { return Quaternion.Euler(euler); } set { euler = value.eulerAngles; } }
-		public Quaternion localRotation { get { return rotation; } set { rotation = value; } }
 		public Vector3 forward { get { return rotation * Vector3.forward; } }
 		public Vector3 right { get { return rotation * Vector3.right; } }
-		public Vector3 up { get { return rotation * Vector3.up; } }
 		public int childCount { get { return children.Count; } }
 		public Transform root { get { return parentT ? parentT.root : this; } }
 
@@ -287,7 +279,6 @@ namespace UnityEngine
 			}
 		}
 
-		public void SetParent(Transform p) { parent = p; }
 		public Transform GetChild(int i) { return children[i]; }
 
 		public Transform Find(string path)
@@ -304,8 +295,6 @@ namespace UnityEngine
 		public void Rotate(float x, float y, float z) { rotation = rotation * Quaternion.Euler(x, y, z); }
 		public void Rotate(Vector3 axis, float angle) { rotation = rotation * Quaternion.AngleAxis(angle, axis); }
 		public void LookAt(Vector3 point) { if (point != position) rotation = Quaternion.LookRotation(point - position); }
-		public void LookAt(Transform t) { LookAt(t.position); }
-		public void Translate(Vector3 v) { position = position + rotation * v; }
 		public IEnumerator GetEnumerator() { return children.ToList().GetEnumerator(); }
 	}
 
@@ -332,7 +321,4 @@ namespace UnityEngine
 
 	[AttributeUsage(AttributeTargets.Method)]
 	public class ContextMenu : Attribute { public ContextMenu(string name) { } }
-
-	[AttributeUsage(AttributeTargets.Field)]
-	public class HideInInspector : Attribute { }
 }

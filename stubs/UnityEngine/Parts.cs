@@ -10,7 +10,6 @@ namespace UnityEngine
 	public class Material : Object
 	{
 		public Texture2D mainTexture;
-		public Color color = Color.white;
 		public Dictionary<string, Color> colors = new Dictionary<string, Color>();
 		public Dictionary<string, Vector2> offsets = new Dictionary<string, Vector2>();
 		public void SetColor(string property, Color c) { colors[property] = c; }
@@ -177,8 +176,6 @@ namespace UnityEngine
 		public bool hasPath;
 
 		public bool SetDestination(Vector3 target) { destination = target; hasPath = true; return true; }
-		public void Stop() { hasPath = false; }
-		public float remainingDistance { get { return hasPath ? Vector3.Distance(transform.position, destination) : 0; } }
 
 		public bool CalculatePath(Vector3 target, NavMeshPath path)
 		{
