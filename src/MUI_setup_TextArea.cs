@@ -8,11 +8,6 @@ public class MUI_setup_TextArea : MonoBehaviour
 {
 	public int lineLength = 30;
 
-	public void Start()
-	{
-		TextChanged();
-	}
-
 	public void TextChanged()
 	{
 		TextMesh tm = (TextMesh)GetComponent(typeof(TextMesh));
