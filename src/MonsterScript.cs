@@ -67,10 +67,14 @@ public class MonsterScript : MonoBehaviour
 		return best;
 	}
 
+	List<Monster> Around(Vector3 pos, float range)
+	{
+		return Monsters().FindAll(m => Vector3.SqrMagnitude(m.transform.position - pos) <= range * range);
+	}
+
 	public void HitMonster(Vector3 pos, float range, Vector4 hit)
 	{
-		foreach (Monster m in Monsters())
-			if (Vector3.SqrMagnitude(m.transform.position - pos) <= range * range) m.Hit(hit);
+		foreach (Monster m in Around(pos, range)) m.Hit(hit);
 	}
 
 	public void HitMonsterInFrontDist(Vector3 pos, Vector3 forward, float range, float damage)
@@ -81,8 +85,7 @@ public class MonsterScript : MonoBehaviour
 
 	public void SetFireMonster(Vector3 pos, float range, float damage)
 	{
-		foreach (Monster m in Monsters())
-			if (Vector3.SqrMagnitude(m.transform.position - pos) <= range * range) m.SetFire(damage);
+		foreach (Monster m in Around(pos, range)) m.SetFire(damage);
 	}
 
 	public void SetFireMonsterInFrontDist(Vector3 pos, Vector3 forward, float range, float damage)
@@ -93,14 +96,12 @@ public class MonsterScript : MonoBehaviour
 
 	public void FreezeMonster(Vector3 pos, float range, float time)
 	{
-		foreach (Monster m in Monsters())
-			if (Vector3.SqrMagnitude(m.transform.position - pos) <= range * range) m.HitFreeze(time);
+		foreach (Monster m in Around(pos, range)) m.HitFreeze(time);
 	}
 
 	public void FeedMonster(Vector3 pos, float range, float time)
 	{
-		foreach (Monster m in Monsters())
-			if (Vector3.SqrMagnitude(m.transform.position - pos) <= range * range) m.Eat(time);
+		foreach (Monster m in Around(pos, range)) m.Eat(time);
 	}
 
 	public void ElectroChain(Vector3 pos, GameObject target, float range, GameObject missileFake, float damage)
