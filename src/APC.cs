@@ -19,9 +19,8 @@ public class APC : MonoBehaviour
 	public void Update()
 	{
 		if (!isActivated || !gun || Time.time < nextShot) return;
-		GameObject team = GameObject.Find("Team");
-		if (!team) return;
-		GameObject target = ((MonsterScript)team.GetComponent(typeof(MonsterScript))).GetZombieInRange(transform.position, gun.range);
+		if (!TeamManager.instance) return;
+		GameObject target = ((MonsterScript)TeamManager.instance.GetComponent(typeof(MonsterScript))).GetZombieInRange(transform.position, gun.range);
 		if (!target) return;
 		target.SendMessage("Hit", new Vector4(transform.position.x, 0, transform.position.z, gun.damage));
 		StartCoroutine(gun.Shoot());

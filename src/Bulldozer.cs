@@ -29,7 +29,7 @@ public class Bulldozer : MonoBehaviour
 		driving = true;
 		Vector3 start = transform.position;
 		Vector3 end = start + transform.forward * distance;
-		MonsterScript monsters = (MonsterScript)GameObject.Find("Team").GetComponent(typeof(MonsterScript));
+		MonsterScript monsters = (MonsterScript)TeamManager.instance.GetComponent(typeof(MonsterScript));
 		while (transform.position != end)
 		{
 			transform.position = Vector3.MoveTowards(transform.position, end, speed * Time.deltaTime);

@@ -152,7 +152,7 @@ public class Soldier : MonoBehaviour
 		grenades[i]--;
 		GameObject go = (GameObject)Instantiate(grenadePrefabs[i], transform.position + Vector3.up, Quaternion.identity);
 		go.SendMessage("SetLevel", level);
-		go.SendMessage("SetMonsterScript", GameObject.Find("Team").GetComponent(typeof(MonsterScript)));
+		go.SendMessage("SetMonsterScript", TeamManager.instance.GetComponent(typeof(MonsterScript)));
 		go.SendMessage("SetTarget", t);
 		Select(true);
 	}
@@ -166,9 +166,8 @@ public class Soldier : MonoBehaviour
 			Select(soldierMenu && soldierMenu.gameObject.activeSelf);
 		}
 		if (!gun || Time.time < nextShot) return;
-		GameObject team = GameObject.Find("Team");
-		if (!team) return;
-		GameObject target = ((MonsterScript)team.GetComponent(typeof(MonsterScript))).GetZombieInRange(transform.position, gun.range);
+		if (!TeamManager.instance) return;
+		GameObject target = ((MonsterScript)TeamManager.instance.GetComponent(typeof(MonsterScript))).GetZombieInRange(transform.position, gun.range);
 		if (!target) return;
 		transform.LookAt(new Vector3(target.transform.position.x, transform.position.y, target.transform.position.z));
 		target.SendMessage("Hit", new Vector4(transform.position.x, 0, transform.position.z, GetDamage()));
