@@ -108,14 +108,12 @@ public class MenuTests : MapScene
 public class MenuMissionsTests : MapScene
 {
 	MenuMissions map;
-	Recorder recorder;
 
 	void Build(float dpi)
 	{
 		Screen.dpi = dpi;
-		GameObject go = Make("Camera", typeof(FadeInOut), typeof(Recorder));
+		GameObject go = Make("Camera", typeof(FadeInOut), typeof(MenuMissionButtons));
 		go.transform.position = new Vector3(0, 0, -4);
-		recorder = go.GetComponent<Recorder>();
 		map = go.AddComponent<MenuMissions>();
 		map.noScrollWhenThisActive = new GameObject("Window");
 		map.noScrollWhenThisActive.SetActive(false);
@@ -126,10 +124,33 @@ public class MenuMissionsTests : MapScene
 	public void StartsWithInitAndButtonsAndZoomsOutOnATallScreen()
 	{
 		Build(96);
-		Assert.Equal(new[] { "Init", "UpdateButtons" }, recorder.calls);
 		Assert.Equal(-4 * 150 / 90f, map.transform.position.z, 3);
 		Assert.Equal(335, map.transform.localEulerAngles.x, 3);
 		Assert.NotEmpty(GUI.drawn);
+	}
+
+	static TextMesh MissionButton(int index)
+	{
+		GameObject go = Make("Mission" + index, typeof(SetMissionIndex), typeof(Button));
+		go.GetComponent<SetMissionIndex>().missionIndex = index;
+		Make("Stars", typeof(TextMesh)).transform.parent = go.transform;
+		return go.transform.Find("Stars").GetComponent<TextMesh>();
+	}
+
+	[Fact]
+	public void MissionButtonsShowTheirStarsAndStartTheirMission()
+	{
+		MissionManager.difficulty = 1;
+		SaveWrapper.SetInt("WaveMax1001", 15);
+		SaveWrapper.SetInt("WaveMax1002", 7);
+		TextMesh first = MissionButton(1), second = MissionButton(2);
+		Build(400);
+		Assert.Equal("***", first.text);
+		Assert.Equal("*", second.text);
+		second.transform.parent.GetComponent<Button>().OnMouseUpAsButton();
+		Engine.Run(0.4f);
+		Assert.Equal(1002, MissionManager.mIndexD);
+		Assert.Equal("mission2", Application.loadedLevelName);
 	}
 
 	[Fact]

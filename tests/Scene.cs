@@ -90,7 +90,6 @@ public abstract class ServerScene : Scene
 public class Recorder : MonoBehaviour
 {
 	public System.Collections.Generic.List<string> calls = new System.Collections.Generic.List<string>();
-	void Init() { calls.Add("Init"); }
 	void UpdateButtons() { calls.Add("UpdateButtons"); }
 	void Clicked(int i) { calls.Add("Clicked " + i); }
 	void UpdateScale() { calls.Add("UpdateScale"); }
