@@ -2,8 +2,8 @@ using UnityEngine;
 using System.Collections;
 
 /// <summary>
-/// A team member on a spot. It shoots the nearest monster in its gun's range, throws its grenades
-/// where the player taps, and picks up the crate when it reaches it.
+/// A team member on a spot. It shoots the nearest monster in its gun's range as its gun's kind
+/// says, throws its grenades where the player taps, and picks up the crate when it reaches it.
 /// </summary>
 [System.Serializable]
 public class Soldier : MonoBehaviour
@@ -101,7 +101,7 @@ public class Soldier : MonoBehaviour
 	public void SetSoldierMenu(GameObject go) { soldierMenu = (SoldierMenu)go.GetComponent(typeof(SoldierMenu)); }
 	public void SetSoldierText(TextMesh t) { soldierText = t; }
 	public void SetSoldierTextData(TextMesh t) { soldierTextData = t; }
-	public void SetSpot(GameObject s) { spot = s; }
+	public void SetSpot(GameObject s) { spot = s; PrintStats(); }
 	public void SetTarget(Vector3 t) { if (GetAgent()) GetAgent().SetDestination(t); }
 	public void GrenadeRange(bool v) { }
 	public void Sell() { }
@@ -167,10 +167,23 @@ public class Soldier : MonoBehaviour
 		}
 		if (!gun || Time.time < nextShot) return;
 		if (!TeamManager.instance) return;
-		GameObject target = ((MonsterScript)TeamManager.instance.GetComponent(typeof(MonsterScript))).GetZombieInRange(transform.position, gun.range);
+		if (gun.maxRounds > 0 && gun.rounds == 0)
+		{
+			gun.Reload();
+			nextShot = Time.time + 2;
+			return;
+		}
+		MonsterScript monsters = (MonsterScript)TeamManager.instance.GetComponent(typeof(MonsterScript));
+		GameObject target = gun.bossFirst ? monsters.GetNearestBoss(transform.position, gun.range) : null;
+		if (!target) target = monsters.GetZombieInRange(transform.position, gun.range);
 		if (!target) return;
 		transform.LookAt(new Vector3(target.transform.position.x, transform.position.y, target.transform.position.z));
-		target.SendMessage("Hit", new Vector4(transform.position.x, 0, transform.position.z, GetDamage()));
+		float dmg = GetDamage();
+		if (gun.accuracy < 1) dmg *= Random.Range(gun.accuracy, 1);
+		if (gun.napalm) target.SendMessage("SetFire", dmg * Gun.DamMulFlamethrower());
+		else if (gun.electro) monsters.ElectroChain(transform.position, target, 4f, gun.missileFake, dmg * Commander.ElectricMul());
+		else if (gun.piercing || setup.piercing) monsters.HitMonsterInFrontDist(transform.position, transform.forward, gun.range, dmg);
+		else target.SendMessage("Hit", new Vector4(transform.position.x, 0, transform.position.z, dmg));
 		StartCoroutine(gun.Shoot());
 		nextShot = Time.time + gun.delay * GetRatioMul(level);
 	}

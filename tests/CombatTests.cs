@@ -95,6 +95,7 @@ public class SoldierShootingTests : CombatScene
 		team.SendMessage("ButtonYes");
 		team.SendMessage("SlotU1");
 		team.SendMessage("ButtonYes");
+		Assert.Contains("\n93\n", soldierTextData.text);
 		Monster near = Monster(new Vector3(-6, 0, 5), 200);
 		Monster far = Monster(new Vector3(-6, 0, 11), 200);
 		Engine.Step();
@@ -104,6 +105,81 @@ public class SoldierShootingTests : CombatScene
 		Engine.Run(0.5f);
 		Assert.False(near);
 		Assert.Equal(200, far.hp);
+	}
+
+	void Armed(System.Action<Gun> kind)
+	{
+		Build();
+		team.cash = 1000;
+		kind(gunPrefab.GetComponent<Gun>());
+		Recruit(0);
+	}
+
+	[Fact]
+	public void ANapalmGunSetsItsTargetOnFireByTheFlamethrowerUpgrade()
+	{
+		SaveWrapper.SetInt("Upgrade153", 1);
+		Armed(g => g.napalm = true);
+		Monster m = Monster(new Vector3(-6, 0, 5), 1000);
+		Engine.Run(1);
+		Assert.InRange(m.hp, 790, 810);
+	}
+
+	[Fact]
+	public void AnElectroGunChainsOverTheNextMonster()
+	{
+		Armed(g => g.electro = true);
+		Monster first = Monster(new Vector3(-6, 0, 5), 200);
+		Monster second = Monster(new Vector3(-3, 0, 7), 200);
+		Engine.Step();
+		Assert.Equal(150, first.hp);
+		Assert.Equal(150, second.hp);
+	}
+
+	[Fact]
+	public void APiercingSoldierHitsTheMonstersBehindItsTarget()
+	{
+		Build();
+		team.cash = 1000;
+		setups[0].piercing = true;
+		Recruit(0);
+		Monster first = Monster(new Vector3(-6, 0, 4), 200);
+		Monster behind = Monster(new Vector3(-6, 0, 8), 200);
+		Engine.Step();
+		Assert.Equal(150, first.hp);
+		Assert.Equal(150, behind.hp);
+	}
+
+	[Fact]
+	public void AnInaccurateGunDoesBetweenItsAccuracyAndFullDamage()
+	{
+		Armed(g => g.accuracy = 0.5f);
+		Monster m = Monster(new Vector3(-6, 0, 5), 1000);
+		Engine.Run(1.9f);
+		Assert.InRange(1000 - m.hp, 4 * 25, 4 * 50 - 1);
+	}
+
+	[Fact]
+	public void ABossFirstGunShootsTheBossBeforeANearerMonster()
+	{
+		Armed(g => g.bossFirst = true);
+		Monster near = Monster(new Vector3(-6, 0, 3), 200);
+		Monster boss = Monster(new Vector3(-6, 0, 8), 200);
+		boss.boss = true;
+		Engine.Step();
+		Assert.Equal(200, near.hp);
+		Assert.Equal(150, boss.hp);
+	}
+
+	[Fact]
+	public void AnEmptyMagazineStopsTheSoldierForTwoSecondsThenReloads()
+	{
+		Armed(g => g.maxRounds = 2);
+		Monster m = Monster(new Vector3(-6, 0, 5), 1000);
+		Engine.Run(2.5f);
+		Assert.Equal(900, m.hp);
+		Engine.Run(0.7f);
+		Assert.Equal(850, m.hp);
 	}
 }
 
