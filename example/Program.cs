@@ -31,11 +31,13 @@ public static class Program
 			Engine.Run(0.5f);
 			Console.WriteLine("Level: " + (Application.isQuitting ? "(quit)" : Application.loadedLevelName));
 		}
-		if (args.Length > 0) return;
-
-		Engine.Run(3);
-		Console.WriteLine("Main screen shown: " + MainMenu.IsMainScreenDisplayed());
-		Console.WriteLine("Banner shown: " + AdManager.bannerShown);
-		Console.WriteLine("Language: " + Trl.ID() + ", cash label: " + Trl.Get("tCash"));
+		if (args.Length == 0)
+		{
+			Engine.Run(3);
+			Console.WriteLine("Main screen shown: " + MainMenu.IsMainScreenDisplayed());
+			Console.WriteLine("Banner shown: " + AdManager.bannerShown);
+			Console.WriteLine("Language: " + Trl.ID() + ", cash label: " + Trl.Get("tCash"));
+		}
+		if (!Application.isQuitting) Application.Quit();
 	}
 }

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 
 /// <summary>
 /// Finds monsters (tagged "Monster") for the team's weapons and applies area effects to them.
-/// Turrets skip crawlers and dogs, except the flamethrower.
+/// Turrets skip crawlers and dogs; the flamethrower skips only dogs.
 /// </summary>
 [System.Serializable]
 public class MonsterScript : MonoBehaviour
@@ -59,7 +59,7 @@ public class MonsterScript : MonoBehaviour
 		float dis = float.MaxValue;
 		foreach (Monster m in Monsters())
 		{
-			if (!flamethrower && !TowerTarget(m)) continue;
+			if (m.dog || (!flamethrower && m.crawler)) continue;
 			if (!InFront(m, pos, forward, range)) continue;
 			float d = Vector3.SqrMagnitude(m.transform.position - pos);
 			if (d < dis) { dis = d; best = m.gameObject; }
@@ -91,7 +91,7 @@ public class MonsterScript : MonoBehaviour
 	public void SetFireMonsterInFrontDist(Vector3 pos, Vector3 forward, float range, float damage)
 	{
 		foreach (Monster m in Monsters())
-			if (InFront(m, pos, forward, range)) m.SetFire(damage);
+			if (!m.dog && InFront(m, pos, forward, range)) m.SetFire(damage);
 	}
 
 	public void FreezeMonster(Vector3 pos, float range, float time)

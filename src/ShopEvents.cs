@@ -39,7 +39,11 @@ public class ShopEvents : MonoBehaviour
 
 	void BillingSupported() { _isSucceeded = true; _isInitialized = true; }
 	void BillingNotSupported(string error) { _isSucceeded = false; _isInitialized = true; }
-	void QueryInventorySucceeded(Inventory inventory) { ShopManagerBase.instance.OnOpenIABReceivedSkuDetails(inventory.GetAllAvailableSkus()); }
+	void QueryInventorySucceeded(Inventory inventory)
+	{
+		ShopManagerBase.instance.OnOpenIABReceivedSkuDetails(inventory.GetAllAvailableSkus());
+		foreach (Purchase p in inventory.GetAllPurchases()) ShopManagerBase.instance.OnOpenIABProcessPurchase(p);
+	}
 	void PurchaseSucceeded(Purchase purchase) { ShopManagerBase.instance.OnOpenIABProcessPurchase(purchase); }
 	void PurchaseFailed(int code, string error) { ShopManagerBase.instance.OnOpenIABPurchaseFailed(code); }
 }

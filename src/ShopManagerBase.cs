@@ -713,7 +713,7 @@ public class ShopManagerBase : MonoBehaviour
 		{
 			string currencySymbol = "$";
 			float skuPrice = 0;
-			float.TryParse(GetSkuRealPrice(skus[i]), out skuPrice);
+			float.TryParse(GetSkuRealPrice(skus[i]).Trim('$'), System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out skuPrice);
 			if (Platform.androidXiaomi)
 			{
 				currencySymbol = Trl.Get("tXiaomiCurrency");

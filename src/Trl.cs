@@ -61,5 +61,6 @@ public class Trl : MonoBehaviour
 	public static void Refresh()
 	{
 		Init();
+		foreach (Trl t in (Trl[])Resources.FindObjectsOfTypeAll(typeof(Trl))) t.Translate();
 	}
 }

@@ -410,13 +410,16 @@ public class SentryGunTests : CombatScene
 	[Theory]
 	[InlineData(false)]
 	[InlineData(true)]
-	public void TurretsSkipCrawlersButTheFlamethrowerBurnsThem(bool flamethrower)
+	public void TurretsSkipCrawlersAndDogsButTheFlamethrowerBurnsCrawlers(bool flamethrower)
 	{
 		Turret(g => g.flamethrower = flamethrower);
 		Monster crawler = Monster(new Vector3(-2, 0, 4), 1000);
 		crawler.crawler = true;
+		Monster dog = Monster(new Vector3(-2, 0, 6), 1000);
+		dog.dog = true;
 		Engine.Run(1);
 		Assert.Equal(flamethrower, crawler.hp < 1000);
+		Assert.Equal(1000, dog.hp);
 	}
 
 	[Fact]

@@ -45,8 +45,10 @@ public class TranslateUpdaterTests : ServerScene
 	{
 		Serve("languages.txt", "EN,English,1200;PL,Polski,1100;XX,-,0,someconfig");
 		Serve("locEN.txt", "tCash=Money");
+		GameObject label = Make("Label", typeof(TextMesh));
+		label.AddComponent<Trl>().key = "tCash";
 		RunUpdater();
-		Assert.Equal("Money", Trl.Get("tCash"));
+		Assert.Equal("Money", label.GetComponent<TextMesh>().text);
 		Assert.Equal(1200, PlayerPrefs.GetInt("LanVersionEN"));
 		Assert.Equal("tCash=Money", PlayerPrefs.GetString("locEN"));
 		Assert.Equal("someconfig", AdManager.configFromNet);

@@ -59,13 +59,16 @@ public class MainMenuTests : Scene
 	}
 
 	[Fact]
-	public void ExitHidesTheBannerAndQuits()
+	public void ExitHidesTheBannerAndQuitsKeepingTheChosenLanguage()
 	{
 		Assert.True(AdManager.bannerShown);
+		menu.SendMessage("SetLanguage", 1);
 		menu.SendMessage("Exit");
 		Assert.False(AdManager.bannerShown);
 		Engine.Run(0.4f);
 		Assert.True(Application.isQuitting);
+		Engine.Reset();
+		Assert.Equal("PL", Trl.ID());
 	}
 
 	static TextMesh Label(string key, bool active)

@@ -38,7 +38,7 @@ public class ShopTests : Scene
 	}
 
 	[Theory]
-	[InlineData(true, "$0.00")]
+	[InlineData(true, "$3.49")]
 	[InlineData(false, "3.49$")]
 	public void InitializationSucceedsAndPricesComeFromTheStore(bool reign, string unlisted)
 	{
@@ -49,6 +49,17 @@ public class ShopTests : Scene
 		Assert.True(ShopManagerBase.IsInitializationSucceeded());
 		Assert.Equal("0,99 EUR", ShopManagerBase.GetSkuRealPrice("cash_1"));
 		Assert.Equal(unlisted, ShopManagerBase.GetSkuRealPrice("cash_5"));
+	}
+
+	[Theory]
+	[InlineData(true)]
+	[InlineData(false)]
+	public void ItemsOwnedOnAndroidAreGrantedAtStart(bool owned)
+	{
+		if (owned) MarkPaid("cash_1");
+		OpenShop(false);
+		Assert.Equal(owned ? 30000 : 0, SaveWrapper.GetInt("Cash"));
+		Assert.Equal(owned, OnePF.OpenIAB.consumed.Contains("cash_1"));
 	}
 
 	[Theory]

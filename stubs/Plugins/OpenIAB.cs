@@ -1,4 +1,4 @@
-// Stand-in for OpenIAB (Android billing): billing is supported, the store lists the asked SKUs that its price list holds, and nothing is paid unless a test marks a SKU paid.
+// Stand-in for OpenIAB (Android billing): billing is supported, the store lists the asked SKUs that its price list holds and, as owned, the SKUs a test marked paid; nothing is paid unless a test marks a SKU paid.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -19,9 +19,9 @@ namespace OnePF
 
 	public class Inventory
 	{
-		List<SkuDetails> skus = new List<SkuDetails>();
-		List<Purchase> purchases = new List<Purchase>();
-		public Inventory(List<SkuDetails> skus) { this.skus = skus; }
+		List<SkuDetails> skus;
+		List<Purchase> purchases;
+		public Inventory(List<SkuDetails> skus, List<Purchase> purchases) { this.skus = skus; this.purchases = purchases; }
 		public List<SkuDetails> GetAllAvailableSkus() { return skus; }
 		public List<Purchase> GetAllPurchases() { return purchases; }
 	}
@@ -46,7 +46,9 @@ namespace OnePF
 			List<SkuDetails> found = new List<SkuDetails>();
 			foreach (string sku in skus)
 				if (prices.ContainsKey(sku)) found.Add(new SkuDetails(sku, prices[sku]));
-			if (OpenIABEventManager.queryInventorySucceededEvent != null) OpenIABEventManager.queryInventorySucceededEvent(new Inventory(found));
+			List<Purchase> owned = new List<Purchase>();
+			foreach (string sku in paid) owned.Add(new Purchase(sku));
+			if (OpenIABEventManager.queryInventorySucceededEvent != null) OpenIABEventManager.queryInventorySucceededEvent(new Inventory(found, owned));
 		}
 
 		public static void purchaseProduct(string sku, string payload = "")

@@ -287,7 +287,7 @@ namespace UnityEngine
 		static Application() { Reset(); }
 
 		public static void LoadLevel(string name) { Engine.levelToLoad = name; }
-		public static void Quit() { isQuitting = true; Engine.Quit(); }
+		public static void Quit() { isQuitting = true; Engine.Quit(); PlayerPrefs.Save(); }
 		public static void OpenURL(string url) { openedURLs.Add(url); }
 
 		public static void CaptureScreenshot(string file)
