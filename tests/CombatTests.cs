@@ -125,29 +125,17 @@ public class SoldierShootingTests : CombatScene
 		Assert.InRange(m.hp, 790, 810);
 	}
 
-	[Fact]
-	public void AnElectroGunChainsOverTheNextMonster()
+	[Theory]
+	[InlineData(true)]
+	[InlineData(false)]
+	public void AnElectroGunChainsAndAPiercingSoldierShootsThroughToTheNextMonster(bool electro)
 	{
-		Armed(g => g.electro = true);
+		Armed(g => { g.electro = electro; setups[0].piercing = !electro; });
 		Monster first = Monster(new Vector3(-6, 0, 5), 200);
-		Monster second = Monster(new Vector3(-3, 0, 7), 200);
+		Monster next = Monster(new Vector3(-6, 0, 8), 200);
 		Engine.Step();
 		Assert.Equal(150, first.hp);
-		Assert.Equal(150, second.hp);
-	}
-
-	[Fact]
-	public void APiercingSoldierHitsTheMonstersBehindItsTarget()
-	{
-		Build();
-		team.cash = 1000;
-		setups[0].piercing = true;
-		Recruit(0);
-		Monster first = Monster(new Vector3(-6, 0, 4), 200);
-		Monster behind = Monster(new Vector3(-6, 0, 8), 200);
-		Engine.Step();
-		Assert.Equal(150, first.hp);
-		Assert.Equal(150, behind.hp);
+		Assert.Equal(150, next.hp);
 	}
 
 	[Fact]
