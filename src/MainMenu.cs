@@ -133,7 +133,11 @@ public class MainMenu : MonoBehaviour
 		// pressed soon after screen is loaded...
 		if(CloudSave_Game.IsCloudEnabled() &&
 			CloudSave_Controller.Instance.IsLoggingIn())
+		{
+			if(!AdManager.CheckBannerOff())
+				AdManager.ShowBanner();
 			yield break;
+		}
 		
 		// The logging-in check comes first, so a press during login is dropped without setting
 		// loading and can be retried.

@@ -165,9 +165,8 @@ public class SaveLoad : MonoBehaviour
             if (text == "Upg")
             {
                 i++;
-                // The Upg and Mis sections each need a closing "End". Without it the index runs
-                // past the end of the array.
-                while (array[i] != "End")
+                // A section without its closing "End" is read to the end of the string.
+                while (i < array.Length && array[i] != "End")
                 {
                     int num2 = UnityBuiltins.parseInt(array[i]);
                     // Every listed upgrade is stored as 1, whatever value it had when saved.
@@ -182,8 +181,9 @@ public class SaveLoad : MonoBehaviour
             }
             i++;
             // Mission entries are read in threes (key, mission value, waveMax), so the count of
-            // fields between Mis and End must be a multiple of three.
-            while (!(array[i] == "End"))
+            // fields between Mis and End must be a multiple of three. Reading stops where fewer
+            // than three fields are left.
+            while (i + 2 < array.Length && !(array[i] == "End"))
             {
                 int num2 = UnityBuiltins.parseInt(array[i]);
                 i++;
@@ -217,7 +217,7 @@ public class SaveLoad : MonoBehaviour
             if (text == "Upg")
             {
                 i++;
-                while (array[i] != "End")
+                while (i < array.Length && array[i] != "End")
                 {
                     dataArr[1]++;
                     i++;
@@ -231,7 +231,7 @@ public class SaveLoad : MonoBehaviour
             i++;
             // Example: "Mis&0&2&15&1000&1&9&End&" adds 2 to slot 2, 2+1=3 to slot 4, and
             // GetStars(0,15)+GetStars(1000,9) to slot 3.
-            while (array[i] != "End")
+            while (i + 2 < array.Length && array[i] != "End")
             {
                 dataArr[2]++;
                 num = UnityBuiltins.parseInt(array[i]);

@@ -1172,8 +1172,8 @@ public class TeamManager : MonoBehaviour {
 		if (i < 0) return;
 			
 		
-		// sellPrice is set when the sell dialog is built in StartConfirmWindow. The sale uses that
-		// stored value, not a fresh one.
+		// sellPrice is set in StartConfirmWindow, with the sell dialog or, with dialogs off, just
+		// before the sale. The sale uses that stored value, not a fresh one.
 		AddCash(sellPrice);
 		
 		memberCount--;
@@ -1555,6 +1555,7 @@ public class TeamManager : MonoBehaviour {
 		
 		// With confirm dialogs off, the action runs right away. Aborting the mission always asks.
 		if (!MUI_data.Get(6) && (act != "tAbortMission")) {
+			if (act == "tSellSoldier") sellPrice = (soldierScript && !soldierScript.IsDecoy()) ? soldierScript.GetSellPrice() : (sentryGunScript ? sentryGunScript.GetSellPrice() : 0);
 			ButtonYes();
 			return;
 		}

@@ -76,7 +76,7 @@ public class TranslateUpdater : MonoBehaviour
 		
 			string lanText = www.text;
 			// Expected format is entries split by ';', fields by ','. An entry with fewer than
-			// three fields or a non-numeric version throws and stops the whole load.
+			// three fields is skipped; a non-numeric version throws and stops the whole load.
 			string[] languageList = www.text.Split(";"[0]);
 		
 			versions = new LanguageVersionData[languageList.Length];
@@ -85,6 +85,7 @@ public class TranslateUpdater : MonoBehaviour
 			{
 				versions[i] = new LanguageVersionData();
 				string[] argumentList = languageList[i].Split(","[0]);
+				if(argumentList.Length < 3) continue;
 				versions[i].id = argumentList[0];
 				versions[i].label = argumentList[1];
 				versions[i].version = int.Parse(argumentList[2]);

@@ -115,6 +115,18 @@ public class ImportExportTests : Scene
 		Engine.Run(0.4f);
 		Assert.Equal("mainMenu", Application.loadedLevelName);
 	}
+
+	[Theory]
+	[InlineData("Cash&9000&Upg&1&2", "$9000\n2\n0\n0\n$0", "Cash&9000&Upg&1&2&End&Mis&End&")]
+	[InlineData("Cash&9000&Upg&End&Mis&1005&300&9&1006&5", "$9000\n0\n1\n1\n$300", "Cash&9000&Upg&End&Mis&1005&300&9&End&")]
+	public void ACutShortCloudSaveShowsAndImportsWhatItHolds(string cloud, string shown, string saved)
+	{
+		SaveWrapper.SetInt("Mission3", 900);
+		Open(cloud);
+		Assert.Equal(shown, screen.textCloud.text);
+		screen.Apply();
+		Assert.Equal(saved, SaveLoad.CreateSaveString());
+	}
 }
 
 public class SaveLoadTests : Scene

@@ -159,15 +159,17 @@ public class MemberTests : MissionScene
 	}
 
 	[Theory]
-	[InlineData(0, 0, 950)]
-	[InlineData(16, 0, 740)]
-	[InlineData(0, 15, 920)]
-	public void SellingRefundsHalfADecoyNothingAndTwentyInTheLastWave(int type, int wave, int cash)
+	[InlineData(0, 0, 950, 1)]
+	[InlineData(16, 0, 740, 1)]
+	[InlineData(0, 15, 920, 1)]
+	[InlineData(0, 0, 950, 0)]
+	public void SellingRefundsHalfADecoyNothingAndTwentyInTheLastWave(int type, int wave, int cash, int confirm)
 	{
 		MissionManager.wave = wave;
+		PlayerPrefs.SetInt("MUI_data6", confirm);
 		Recruit(0, type);
 		team.SendMessage("SellMember");
-		team.SendMessage("ButtonYes");
+		if (confirm == 1) team.SendMessage("ButtonYes");
 		Assert.Equal(cash, team.GetCash());
 		Assert.Equal(0, team.Count());
 		Engine.Step();
