@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 using UnityScript.Lang;
-using System.Runtime.CompilerServices;
 /// <summary>
 /// Saves and restores progress as one '&amp;'-separated string, and counts totals from such a
 /// string.
@@ -24,31 +23,31 @@ public class SaveLoad : MonoBehaviour
     public static string CreateSaveString()
     {
         string text = "Cash&";
-        text = Boo.Lang.Runtime.RuntimeServices.op_Addition(text, Boo.Lang.Runtime.RuntimeServices.op_Addition(SaveWrapper.GetInt("Cash"), "&"));
-        text = Boo.Lang.Runtime.RuntimeServices.op_Addition(text, "Upg&");
+        text += SaveWrapper.GetInt("Cash") + "&";
+        text += "Upg&";
         // Only upgrade ids 0..499 are checked, and only their presence is stored, not their value.
         for (int num = 0; num < upgradesNum; num++)
         {
-            if (SaveWrapper.HasKey(Boo.Lang.Runtime.RuntimeServices.op_Addition("Upgrade", num)))
+            if (SaveWrapper.HasKey("Upgrade" + num))
             {
-                text = Boo.Lang.Runtime.RuntimeServices.op_Addition(text, Boo.Lang.Runtime.RuntimeServices.op_Addition(num, "&"));
+                text += num + "&";
             }
         }
-        text = Boo.Lang.Runtime.RuntimeServices.op_Addition(text, "End&");
-        text = Boo.Lang.Runtime.RuntimeServices.op_Addition(text, "Mis&");
+        text += "End&";
+        text += "Mis&";
         // Refreshed before each use, so the 36 default matters only until the first call.
         missionsNum = MissionManager.GetMissionsNum();
         // Each mission index has five key slots, 1000 apart. The mission count must stay below
         // 1000, or slots of different missions share keys.
         for (int num = 0; num < missionsNum; num++)
         {
-            text = Boo.Lang.Runtime.RuntimeServices.op_Addition(text, CreateSaveMissionString(num));
-            text = Boo.Lang.Runtime.RuntimeServices.op_Addition(text, CreateSaveMissionString(1000 + num));
-            text = Boo.Lang.Runtime.RuntimeServices.op_Addition(text, CreateSaveMissionString(2000 + num));
-            text = Boo.Lang.Runtime.RuntimeServices.op_Addition(text, CreateSaveMissionString(3000 + num));
-            text = Boo.Lang.Runtime.RuntimeServices.op_Addition(text, CreateSaveMissionString(4000 + num));
+            text += CreateSaveMissionString(num);
+            text += CreateSaveMissionString(1000 + num);
+            text += CreateSaveMissionString(2000 + num);
+            text += CreateSaveMissionString(3000 + num);
+            text += CreateSaveMissionString(4000 + num);
         }
-        text = Boo.Lang.Runtime.RuntimeServices.op_Addition(text, "End&");
+        text += "End&";
         // The whole save string is logged only in debug builds.
         if (Debug.isDebugBuild)
         {
@@ -65,58 +64,58 @@ public class SaveLoad : MonoBehaviour
     {
         for (int num = 0; num < upgradesNum; num++)
         {
-            if (SaveWrapper.HasKey(Boo.Lang.Runtime.RuntimeServices.op_Addition("Upgrade", num)))
+            if (SaveWrapper.HasKey("Upgrade" + num))
             {
-                SaveWrapper.DeleteKey(Boo.Lang.Runtime.RuntimeServices.op_Addition("Upgrade", num));
+                SaveWrapper.DeleteKey("Upgrade" + num);
             }
         }
         missionsNum = MissionManager.GetMissionsNum();
         for (int num = 0; num < missionsNum; num++)
         {
             int num2 = num;
-            if (SaveWrapper.HasKey(Boo.Lang.Runtime.RuntimeServices.op_Addition("Mission", num2)))
+            if (SaveWrapper.HasKey("Mission" + num2))
             {
-                SaveWrapper.DeleteKey(Boo.Lang.Runtime.RuntimeServices.op_Addition("Mission", num2));
+                SaveWrapper.DeleteKey("Mission" + num2);
             }
-            if (SaveWrapper.HasKey(Boo.Lang.Runtime.RuntimeServices.op_Addition("WaveMax", num2)))
+            if (SaveWrapper.HasKey("WaveMax" + num2))
             {
-                SaveWrapper.DeleteKey(Boo.Lang.Runtime.RuntimeServices.op_Addition("WaveMax", num2));
+                SaveWrapper.DeleteKey("WaveMax" + num2);
             }
             num2 = 1000 + num;
-            if (SaveWrapper.HasKey(Boo.Lang.Runtime.RuntimeServices.op_Addition("Mission", num2)))
+            if (SaveWrapper.HasKey("Mission" + num2))
             {
-                SaveWrapper.DeleteKey(Boo.Lang.Runtime.RuntimeServices.op_Addition("Mission", num2));
+                SaveWrapper.DeleteKey("Mission" + num2);
             }
-            if (SaveWrapper.HasKey(Boo.Lang.Runtime.RuntimeServices.op_Addition("WaveMax", num2)))
+            if (SaveWrapper.HasKey("WaveMax" + num2))
             {
-                SaveWrapper.DeleteKey(Boo.Lang.Runtime.RuntimeServices.op_Addition("WaveMax", num2));
+                SaveWrapper.DeleteKey("WaveMax" + num2);
             }
             num2 = 2000 + num;
-            if (SaveWrapper.HasKey(Boo.Lang.Runtime.RuntimeServices.op_Addition("Mission", num2)))
+            if (SaveWrapper.HasKey("Mission" + num2))
             {
-                SaveWrapper.DeleteKey(Boo.Lang.Runtime.RuntimeServices.op_Addition("Mission", num2));
+                SaveWrapper.DeleteKey("Mission" + num2);
             }
-            if (SaveWrapper.HasKey(Boo.Lang.Runtime.RuntimeServices.op_Addition("WaveMax", num2)))
+            if (SaveWrapper.HasKey("WaveMax" + num2))
             {
-                SaveWrapper.DeleteKey(Boo.Lang.Runtime.RuntimeServices.op_Addition("WaveMax", num2));
+                SaveWrapper.DeleteKey("WaveMax" + num2);
             }
             num2 = 3000 + num;
-            if (SaveWrapper.HasKey(Boo.Lang.Runtime.RuntimeServices.op_Addition("Mission", num2)))
+            if (SaveWrapper.HasKey("Mission" + num2))
             {
-                SaveWrapper.DeleteKey(Boo.Lang.Runtime.RuntimeServices.op_Addition("Mission", num2));
+                SaveWrapper.DeleteKey("Mission" + num2);
             }
-            if (SaveWrapper.HasKey(Boo.Lang.Runtime.RuntimeServices.op_Addition("WaveMax", num2)))
+            if (SaveWrapper.HasKey("WaveMax" + num2))
             {
-                SaveWrapper.DeleteKey(Boo.Lang.Runtime.RuntimeServices.op_Addition("WaveMax", num2));
+                SaveWrapper.DeleteKey("WaveMax" + num2);
             }
             num2 = 4000 + num;
-            if (SaveWrapper.HasKey(Boo.Lang.Runtime.RuntimeServices.op_Addition("Mission", num2)))
+            if (SaveWrapper.HasKey("Mission" + num2))
             {
-                SaveWrapper.DeleteKey(Boo.Lang.Runtime.RuntimeServices.op_Addition("Mission", num2));
+                SaveWrapper.DeleteKey("Mission" + num2);
             }
-            if (SaveWrapper.HasKey(Boo.Lang.Runtime.RuntimeServices.op_Addition("WaveMax", num2)))
+            if (SaveWrapper.HasKey("WaveMax" + num2))
             {
-                SaveWrapper.DeleteKey(Boo.Lang.Runtime.RuntimeServices.op_Addition("WaveMax", num2));
+                SaveWrapper.DeleteKey("WaveMax" + num2);
             }
         }
     }
@@ -127,19 +126,11 @@ public class SaveLoad : MonoBehaviour
     /// </summary>
     public static string CreateSaveMissionString(int k)
     {
-        if (!SaveWrapper.HasKey(Boo.Lang.Runtime.RuntimeServices.op_Addition("Mission", k)))
+        if (!SaveWrapper.HasKey("Mission" + k))
         {
             return string.Empty;
         }
-        return Boo.Lang.Runtime.RuntimeServices.op_Addition(
-            Boo.Lang.Runtime.RuntimeServices.op_Addition(
-                Boo.Lang.Runtime.RuntimeServices.op_Addition(
-                    Boo.Lang.Runtime.RuntimeServices.op_Addition(k, "&"),
-                    SaveWrapper.GetInt(Boo.Lang.Runtime.RuntimeServices.op_Addition("Mission", k))),
-                "&"),
-            Boo.Lang.Runtime.RuntimeServices.op_Addition(
-                SaveWrapper.GetInt(Boo.Lang.Runtime.RuntimeServices.op_Addition("WaveMax", k)),
-                "&"));
+        return k + "&" + SaveWrapper.GetInt("Mission" + k) + "&" + SaveWrapper.GetInt("WaveMax" + k) + "&";
     }
 
     /// <summary>
@@ -170,7 +161,7 @@ public class SaveLoad : MonoBehaviour
                 {
                     int num2 = UnityBuiltins.parseInt(array[i]);
                     // Every listed upgrade is stored as 1, whatever value it had when saved.
-                    SaveWrapper.SetInt(Boo.Lang.Runtime.RuntimeServices.op_Addition("Upgrade", num2), 1);
+                    SaveWrapper.SetInt("Upgrade" + num2, 1);
                     i++;
                 }
                 continue;
@@ -188,10 +179,10 @@ public class SaveLoad : MonoBehaviour
                 int num2 = UnityBuiltins.parseInt(array[i]);
                 i++;
                 int num3 = UnityBuiltins.parseInt(array[i]);
-                SaveWrapper.SetInt(Boo.Lang.Runtime.RuntimeServices.op_Addition("Mission", num2), num3);
+                SaveWrapper.SetInt("Mission" + num2, num3);
                 i++;
                 num3 = UnityBuiltins.parseInt(array[i]);
-                SaveWrapper.SetInt(Boo.Lang.Runtime.RuntimeServices.op_Addition("WaveMax", num2), num3);
+                SaveWrapper.SetInt("WaveMax" + num2, num3);
                 i++;
             }
         }

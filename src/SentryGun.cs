@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityScript.Lang;
-using System.Runtime.CompilerServices;
 /// <summary>
 /// Turret that turns toward targets, or fires without turning if it is a tesla or laser. It shoots,
 /// burns, freezes or chain-shocks monsters.
@@ -208,18 +207,18 @@ public class SentryGun : MonoBehaviour
 
     public virtual void PrintStats()
     {
-        soldierText.text = Boo.Lang.Runtime.RuntimeServices.op_Addition(Trl.Get(myName), "\n");
+        soldierText.text = Trl.Get(myName) + "\n";
         if (autoAim)
         {
-            soldierText.text = Boo.Lang.Runtime.RuntimeServices.op_Addition(soldierText.text, Boo.Lang.Runtime.RuntimeServices.op_Addition(Trl.Get("tuAutoAiming"), "\n"));
+            soldierText.text += Trl.Get("tuAutoAiming") + "\n";
         }
         else
         {
-            soldierText.text = Boo.Lang.Runtime.RuntimeServices.op_Addition(soldierText.text, "\n");
+            soldierText.text += "\n";
         }
-        soldierText.text = Boo.Lang.Runtime.RuntimeServices.op_Addition(soldierText.text, Boo.Lang.Runtime.RuntimeServices.op_Addition(Trl.Get("tDamage"), "\n"));
-        soldierText.text = Boo.Lang.Runtime.RuntimeServices.op_Addition(soldierText.text, Boo.Lang.Runtime.RuntimeServices.op_Addition(Trl.Get("tRatio"), "\n"));
-        soldierText.text = Boo.Lang.Runtime.RuntimeServices.op_Addition(soldierText.text, Boo.Lang.Runtime.RuntimeServices.op_Addition(Trl.Get("tRange"), string.Empty));
+        soldierText.text += Trl.Get("tDamage") + "\n";
+        soldierText.text += Trl.Get("tRatio") + "\n";
+        soldierText.text += Trl.Get("tRange");
         int num = (int)GetDamage();
         if (gun.freeze)
         {
@@ -228,27 +227,27 @@ public class SentryGun : MonoBehaviour
             num = (int)GetFreezeTime();
             if (freezeRange > 0)
             {
-                soldierTextData.text = Boo.Lang.Runtime.RuntimeServices.op_Addition(Boo.Lang.Runtime.RuntimeServices.op_Addition(Boo.Lang.Runtime.RuntimeServices.op_Addition(freezeRange, "m "), num), "s\n");
+                soldierTextData.text = freezeRange + "m " + num + "s\n";
             }
             else
             {
-                soldierTextData.text = Boo.Lang.Runtime.RuntimeServices.op_Addition(num, "s\n");
+                soldierTextData.text = num + "s\n";
             }
         }
         else if (flamethrower)
         {
-            soldierTextData.text = Boo.Lang.Runtime.RuntimeServices.op_Addition(Boo.Lang.Runtime.RuntimeServices.op_Addition("\n", num), " /s\n");
+            soldierTextData.text = "\n" + num + " /s\n";
         }
         else
         {
-            soldierTextData.text = Boo.Lang.Runtime.RuntimeServices.op_Addition(Boo.Lang.Runtime.RuntimeServices.op_Addition("\n", num), "\n");
+            soldierTextData.text = "\n" + num + "\n";
         }
         float num2 = gun.delay;
         // Shots per minute. Example: delay 0.5 s gives 120/min.
         num = (int)(60 / num2);
-        soldierTextData.text = Boo.Lang.Runtime.RuntimeServices.op_Addition(soldierTextData.text, Boo.Lang.Runtime.RuntimeServices.op_Addition(num, "/min\n"));
+        soldierTextData.text += num + "/min\n";
         num = (int)gun.range;
-        soldierTextData.text = Boo.Lang.Runtime.RuntimeServices.op_Addition(soldierTextData.text, Boo.Lang.Runtime.RuntimeServices.op_Addition(num, "m"));
+        soldierTextData.text += num + "m";
     }
 
     /// <summary>

@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using System.Runtime.CompilerServices;
 /// <summary>
 /// Only carries a mission index for other code to read; Awake does nothing.
 /// </summary>

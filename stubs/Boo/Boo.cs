@@ -9,16 +9,6 @@ namespace Boo.Lang
 	}
 }
 
-namespace Boo.Lang.Runtime
-{
-	public static class RuntimeServices
-	{
-		public static string op_Addition(string a, string b) { return a + b; }
-		public static string op_Addition(int a, string b) { return a + b; }
-		public static string op_Addition(string a, int b) { return a + b; }
-	}
-}
-
 namespace UnityScript.Lang
 {
 	public static class UnityBuiltins
