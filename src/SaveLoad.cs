@@ -26,11 +26,11 @@ public class SaveLoad : MonoBehaviour
         text += SaveWrapper.GetInt("Cash") + "&";
         text += "Upg&";
         // Only upgrade ids 0..499 are checked, and only their presence is stored, not their value.
-        for (int num = 0; num < upgradesNum; num++)
+        for (int id = 0; id < upgradesNum; id++)
         {
-            if (SaveWrapper.HasKey("Upgrade" + num))
+            if (SaveWrapper.HasKey("Upgrade" + id))
             {
-                text += num + "&";
+                text += id + "&";
             }
         }
         text += "End&";
@@ -39,13 +39,13 @@ public class SaveLoad : MonoBehaviour
         missionsNum = MissionManager.GetMissionsNum();
         // Each mission index has five key slots, 1000 apart. The mission count must stay below
         // 1000, or slots of different missions share keys.
-        for (int num = 0; num < missionsNum; num++)
+        for (int mission = 0; mission < missionsNum; mission++)
         {
-            text += CreateSaveMissionString(num);
-            text += CreateSaveMissionString(1000 + num);
-            text += CreateSaveMissionString(2000 + num);
-            text += CreateSaveMissionString(3000 + num);
-            text += CreateSaveMissionString(4000 + num);
+            text += CreateSaveMissionString(mission);
+            text += CreateSaveMissionString(1000 + mission);
+            text += CreateSaveMissionString(2000 + mission);
+            text += CreateSaveMissionString(3000 + mission);
+            text += CreateSaveMissionString(4000 + mission);
         }
         text += "End&";
         // The whole save string is logged only in debug builds.
@@ -62,60 +62,60 @@ public class SaveLoad : MonoBehaviour
     /// </summary>
     public static void ClearUpgradesAndMissions()
     {
-        for (int num = 0; num < upgradesNum; num++)
+        for (int id = 0; id < upgradesNum; id++)
         {
-            if (SaveWrapper.HasKey("Upgrade" + num))
+            if (SaveWrapper.HasKey("Upgrade" + id))
             {
-                SaveWrapper.DeleteKey("Upgrade" + num);
+                SaveWrapper.DeleteKey("Upgrade" + id);
             }
         }
         missionsNum = MissionManager.GetMissionsNum();
-        for (int num = 0; num < missionsNum; num++)
+        for (int mission = 0; mission < missionsNum; mission++)
         {
-            int num2 = num;
-            if (SaveWrapper.HasKey("Mission" + num2))
+            int key = mission;
+            if (SaveWrapper.HasKey("Mission" + key))
             {
-                SaveWrapper.DeleteKey("Mission" + num2);
+                SaveWrapper.DeleteKey("Mission" + key);
             }
-            if (SaveWrapper.HasKey("WaveMax" + num2))
+            if (SaveWrapper.HasKey("WaveMax" + key))
             {
-                SaveWrapper.DeleteKey("WaveMax" + num2);
+                SaveWrapper.DeleteKey("WaveMax" + key);
             }
-            num2 = 1000 + num;
-            if (SaveWrapper.HasKey("Mission" + num2))
+            key = 1000 + mission;
+            if (SaveWrapper.HasKey("Mission" + key))
             {
-                SaveWrapper.DeleteKey("Mission" + num2);
+                SaveWrapper.DeleteKey("Mission" + key);
             }
-            if (SaveWrapper.HasKey("WaveMax" + num2))
+            if (SaveWrapper.HasKey("WaveMax" + key))
             {
-                SaveWrapper.DeleteKey("WaveMax" + num2);
+                SaveWrapper.DeleteKey("WaveMax" + key);
             }
-            num2 = 2000 + num;
-            if (SaveWrapper.HasKey("Mission" + num2))
+            key = 2000 + mission;
+            if (SaveWrapper.HasKey("Mission" + key))
             {
-                SaveWrapper.DeleteKey("Mission" + num2);
+                SaveWrapper.DeleteKey("Mission" + key);
             }
-            if (SaveWrapper.HasKey("WaveMax" + num2))
+            if (SaveWrapper.HasKey("WaveMax" + key))
             {
-                SaveWrapper.DeleteKey("WaveMax" + num2);
+                SaveWrapper.DeleteKey("WaveMax" + key);
             }
-            num2 = 3000 + num;
-            if (SaveWrapper.HasKey("Mission" + num2))
+            key = 3000 + mission;
+            if (SaveWrapper.HasKey("Mission" + key))
             {
-                SaveWrapper.DeleteKey("Mission" + num2);
+                SaveWrapper.DeleteKey("Mission" + key);
             }
-            if (SaveWrapper.HasKey("WaveMax" + num2))
+            if (SaveWrapper.HasKey("WaveMax" + key))
             {
-                SaveWrapper.DeleteKey("WaveMax" + num2);
+                SaveWrapper.DeleteKey("WaveMax" + key);
             }
-            num2 = 4000 + num;
-            if (SaveWrapper.HasKey("Mission" + num2))
+            key = 4000 + mission;
+            if (SaveWrapper.HasKey("Mission" + key))
             {
-                SaveWrapper.DeleteKey("Mission" + num2);
+                SaveWrapper.DeleteKey("Mission" + key);
             }
-            if (SaveWrapper.HasKey("WaveMax" + num2))
+            if (SaveWrapper.HasKey("WaveMax" + key))
             {
-                SaveWrapper.DeleteKey("WaveMax" + num2);
+                SaveWrapper.DeleteKey("WaveMax" + key);
             }
         }
     }
@@ -139,34 +139,34 @@ public class SaveLoad : MonoBehaviour
     /// </summary>
     public static void ApplyLoadString(string loadString)
     {
-        string[] array = loadString.Split(new char[] { "&"[0] });
+        string[] fields = loadString.Split(new char[] { "&"[0] });
         // Clearing comes before parsing, so any upgrade or mission missing from the string is gone
         // afterwards.
         ClearUpgradesAndMissions();
-        for (int i = 0; i < array.Length; i++)
+        for (int i = 0; i < fields.Length; i++)
         {
-            string text = array[i];
-            if (text == "Cash")
+            string field = fields[i];
+            if (field == "Cash")
             {
                 i++;
-                int num = UnityBuiltins.parseInt(array[i]);
-                SaveWrapper.SetInt("Cash", num);
+                int cash = UnityBuiltins.parseInt(fields[i]);
+                SaveWrapper.SetInt("Cash", cash);
                 continue;
             }
-            if (text == "Upg")
+            if (field == "Upg")
             {
                 i++;
                 // A section without its closing "End" is read to the end of the string.
-                while (i < array.Length && array[i] != "End")
+                while (i < fields.Length && fields[i] != "End")
                 {
-                    int num2 = UnityBuiltins.parseInt(array[i]);
+                    int id = UnityBuiltins.parseInt(fields[i]);
                     // Every listed upgrade is stored as 1, whatever value it had when saved.
-                    SaveWrapper.SetInt("Upgrade" + num2, 1);
+                    SaveWrapper.SetInt("Upgrade" + id, 1);
                     i++;
                 }
                 continue;
             }
-            if (!(text == "Mis"))
+            if (field != "Mis")
             {
                 continue;
             }
@@ -174,15 +174,15 @@ public class SaveLoad : MonoBehaviour
             // Mission entries are read in threes (key, mission value, waveMax), so the count of
             // fields between Mis and End must be a multiple of three. Reading stops where fewer
             // than three fields are left.
-            while (i + 2 < array.Length && !(array[i] == "End"))
+            while (i + 2 < fields.Length && fields[i] != "End")
             {
-                int num2 = UnityBuiltins.parseInt(array[i]);
+                int key = UnityBuiltins.parseInt(fields[i]);
                 i++;
-                int num3 = UnityBuiltins.parseInt(array[i]);
-                SaveWrapper.SetInt("Mission" + num2, num3);
+                int value = UnityBuiltins.parseInt(fields[i]);
+                SaveWrapper.SetInt("Mission" + key, value);
                 i++;
-                num3 = UnityBuiltins.parseInt(array[i]);
-                SaveWrapper.SetInt("WaveMax" + num2, num3);
+                value = UnityBuiltins.parseInt(fields[i]);
+                SaveWrapper.SetInt("WaveMax" + key, value);
                 i++;
             }
         }
@@ -194,42 +194,42 @@ public class SaveLoad : MonoBehaviour
     /// </summary>
     public static void CountSaveData(string loadString, int[] dataArr)
     {
-        string[] array = loadString.Split(new char[] { "&"[0] });
-        for (int i = 0; i < array.Length; i++)
+        string[] fields = loadString.Split(new char[] { "&"[0] });
+        for (int i = 0; i < fields.Length; i++)
         {
-            string text = array[i];
-            int num;
-            if (text == "Cash")
+            string field = fields[i];
+            int key;
+            if (field == "Cash")
             {
                 i++;
-                dataArr[0] = UnityBuiltins.parseInt(array[i]);
+                dataArr[0] = UnityBuiltins.parseInt(fields[i]);
                 continue;
             }
-            if (text == "Upg")
+            if (field == "Upg")
             {
                 i++;
-                while (i < array.Length && array[i] != "End")
+                while (i < fields.Length && fields[i] != "End")
                 {
                     dataArr[1]++;
                     i++;
                 }
                 continue;
             }
-            if (!(text == "Mis"))
+            if (field != "Mis")
             {
                 continue;
             }
             i++;
             // Example: "Mis&0&2&15&1000&1&9&End&" adds 2 to slot 2, 2+1=3 to slot 4, and
             // GetStars(0,15)+GetStars(1000,9) to slot 3.
-            while (i + 2 < array.Length && array[i] != "End")
+            while (i + 2 < fields.Length && fields[i] != "End")
             {
                 dataArr[2]++;
-                num = UnityBuiltins.parseInt(array[i]);
+                key = UnityBuiltins.parseInt(fields[i]);
                 i++;
-                dataArr[4] += UnityBuiltins.parseInt(array[i]);
+                dataArr[4] += UnityBuiltins.parseInt(fields[i]);
                 i++;
-                dataArr[3] += MissionManager.GetStars(num, UnityBuiltins.parseInt(array[i]));
+                dataArr[3] += MissionManager.GetStars(key, UnityBuiltins.parseInt(fields[i]));
                 i++;
             }
         }

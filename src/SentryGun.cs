@@ -95,16 +95,7 @@ public class SentryGun : MonoBehaviour
 
     public virtual bool ShowRotateText()
     {
-        int num;
-        if (!tesla && !laser && !autoAim)
-        {
-            num = 1;
-        }
-        else
-        {
-            num = 0;
-        }
-        return num != 0;
+        return !tesla && !laser && !autoAim;
     }
 
     public virtual void Upgrade()
@@ -185,8 +176,8 @@ public class SentryGun : MonoBehaviour
         {
             // The circle is a child of the turret, so its scale is divided by the turret's scale.
             // Example: range 10 at scale 2 gives local scale 5.
-            float num = gun.range / transform.localScale.x;
-            range.transform.localScale = new Vector3(num, num, num);
+            float scale = gun.range / transform.localScale.x;
+            range.transform.localScale = new Vector3(scale, scale, scale);
             soldierMenu.SetGrenade(0);
             soldierMenu.SetMolotov(0);
             soldierMenu.SetDynamite(0);
@@ -219,35 +210,34 @@ public class SentryGun : MonoBehaviour
         soldierText.text += Trl.Get("tDamage") + "\n";
         soldierText.text += Trl.Get("tRatio") + "\n";
         soldierText.text += Trl.Get("tRange");
-        int num = (int)GetDamage();
+        int value = (int)GetDamage();
         if (gun.freeze)
         {
             // GetFreezeTime must run before freezeRange is read, because it is what sets
             // freezeRange.
-            num = (int)GetFreezeTime();
+            value = (int)GetFreezeTime();
             if (freezeRange > 0)
             {
-                soldierTextData.text = freezeRange + "m " + num + "s\n";
+                soldierTextData.text = freezeRange + "m " + value + "s\n";
             }
             else
             {
-                soldierTextData.text = num + "s\n";
+                soldierTextData.text = value + "s\n";
             }
         }
         else if (flamethrower)
         {
-            soldierTextData.text = "\n" + num + " /s\n";
+            soldierTextData.text = "\n" + value + " /s\n";
         }
         else
         {
-            soldierTextData.text = "\n" + num + "\n";
+            soldierTextData.text = "\n" + value + "\n";
         }
-        float num2 = gun.delay;
         // Shots per minute. Example: delay 0.5 s gives 120/min.
-        num = (int)(60 / num2);
-        soldierTextData.text += num + "/min\n";
-        num = (int)gun.range;
-        soldierTextData.text += num + "m";
+        value = (int)(60 / gun.delay);
+        soldierTextData.text += value + "/min\n";
+        value = (int)gun.range;
+        soldierTextData.text += value + "m";
     }
 
     /// <summary>
@@ -256,58 +246,52 @@ public class SentryGun : MonoBehaviour
     /// </summary>
     public virtual bool SetTarget(Vector3 pos)
     {
-        int num;
         if (laser || tesla)
         {
-            num = 0;
+            return false;
         }
-        else if (!(Vector3.SqrMagnitude(vtarget - pos) <= 2))
+        if (!(Vector3.SqrMagnitude(vtarget - pos) <= 2))
         {
             vtarget = pos;
-            num = 0;
+            return false;
         }
-        else
-        {
-            dir = pos - transform.position;
-            // Flattened so the barrel turns only around the vertical axis.
-            dir.y = 0;
-            dir = Vector3.Normalize(dir);
-            move = true;
-            num = 1;
-        }
-        return num != 0;
+        dir = pos - transform.position;
+        // Flattened so the barrel turns only around the vertical axis.
+        dir.y = 0;
+        dir = Vector3.Normalize(dir);
+        move = true;
+        return true;
     }
 
     public virtual float GetDamage()
     {
-        float num = 1f;
+        float spotMul;
 
         // Site bonus: 0 gives x1, 1 gives x1.5, and 2 or more gives x equal to that value.
         // Example: damage 10, bonus 1, damageMul 2 gives 30.
-        int num2 = addUpgrade;
-        if (num2 == 0)
+        if (addUpgrade == 0)
         {
-            num = 1f;
+            spotMul = 1f;
         }
-        else if (num2 == 1)
+        else if (addUpgrade == 1)
         {
-            num = 1.5f;
+            spotMul = 1.5f;
         }
         else
         {
-            num = addUpgrade;
+            spotMul = addUpgrade;
         }
         if (!tesla)
         {
             if (!flamethrower)
             {
-                return gun.damage * num * damageMul;
+                return gun.damage * spotMul * damageMul;
             }
             // Flamethrowers and teslas ignore damageMul; teslas use the commander's electric
             // multiplier instead.
-            return gun.damage * num;
+            return gun.damage * spotMul;
         }
-        return gun.damage * num * Commander.ElectricMul();
+        return gun.damage * spotMul * Commander.ElectricMul();
     }
 
 
@@ -322,15 +306,11 @@ public class SentryGun : MonoBehaviour
 
     public virtual void SetAngle(float a)
     {
-        if (tesla || laser)
+        if (!(tesla || laser))
         {
-        }
-        else
-        {
-            float num = a;
-            Vector3 val2 = barrel.localEulerAngles;
-            val2.y = num;
-            barrel.localEulerAngles = val2;
+            Vector3 angles = barrel.localEulerAngles;
+            angles.y = a;
+            barrel.localEulerAngles = angles;
         }
     }
 
@@ -350,7 +330,7 @@ public class SentryGun : MonoBehaviour
         else if (laser)
         {
             // Aims 1.8 units above the target's position.
-            barrel.LookAt(pTarget.transform.position + (Vector3.up * 1.8f));
+            barrel.LookAt(pTarget.transform.position + Vector3.up * 1.8f);
             // x and z give the turret's position as the hit source, and w carries the damage.
             pTarget.SendMessage("Hit", new Vector4(transform.position.x, 0, transform.position.z, GetDamage()));
         }
@@ -358,7 +338,7 @@ public class SentryGun : MonoBehaviour
         {
             if (freezeRange > 0)
             {
-                monsterScript.FreezeMonster((pTarget.transform.position), freezeRange, GetFreezeTime());
+                monsterScript.FreezeMonster(pTarget.transform.position, freezeRange, GetFreezeTime());
             }
             else
             {
@@ -367,11 +347,11 @@ public class SentryGun : MonoBehaviour
         }
         else if (flamethrower)
         {
-            monsterScript.SetFireMonsterInFrontDist((barrel.position), barrel.forward, gun.range, GetDamage());
+            monsterScript.SetFireMonsterInFrontDist(barrel.position, barrel.forward, gun.range, GetDamage());
         }
         else if (piercing)
         {
-            monsterScript.HitMonsterInFrontDist((barrel.position), barrel.forward, gun.range, GetDamage());
+            monsterScript.HitMonsterInFrontDist(barrel.position, barrel.forward, gun.range, GetDamage());
         }
         else
         {
@@ -389,10 +369,10 @@ public class SentryGun : MonoBehaviour
         {
             // With auto-aim, a found target only starts a turn and leaves busy unset, so Update
             // can shoot once the barrel lines up.
-            GameObject target = monsterScript.GetMonsterSentryGun(barrel.position, this.gun.range);
+            GameObject target = monsterScript.GetMonsterSentryGun(barrel.position, gun.range);
             if (target)
             {
-                this.SetTarget(target.transform.position);
+                SetTarget(target.transform.position);
                 yield break;
             }
         }
@@ -416,11 +396,11 @@ public class SentryGun : MonoBehaviour
 
     public virtual void Update()
     {
-        float num;
-        int num2;
-        int num3;
-        float y;
-        float num4 = default;
+        float step;
+        int steps;
+        int i;
+        float ahead;
+        float side = default;
         // Init is retried every frame until a "Team" object exists, and nothing else runs until it
         // does.
         if (!init)
@@ -430,22 +410,22 @@ public class SentryGun : MonoBehaviour
         }
         if (move)
         {
-            num = Time.deltaTime;
+            step = Time.deltaTime;
             // Splits the frame into steps of at most 0.06 s, so turning stays smooth at low frame
             // rates. Example: deltaTime 0.13 gives 3 steps of about 0.043 s.
-            num2 = (int)(1 + num / 0.06f);
-            num /= num2;
-            for (num3 = 0; num3 < num2; num3++)
+            steps = (int)(1 + step / 0.06f);
+            step /= steps;
+            for (i = 0; i < steps; i++)
             {
-                y = Vector3.Dot(barrel.forward, dir);
-                num4 = Vector3.Dot(barrel.right, dir);
+                ahead = Vector3.Dot(barrel.forward, dir);
+                side = Vector3.Dot(barrel.right, dir);
                 // Near the target direction the turn speed falls with the sideways offset, and
                 // turning stops below 0.01. Otherwise it turns at full speed toward that side.
-                if (y >= 0 && Mathf.Abs(num4) <= 0.25f)
+                if (ahead >= 0 && Mathf.Abs(side) <= 0.25f)
                 {
-                    if (!(Mathf.Abs(num4) <= 0.01f))
+                    if (!(Mathf.Abs(side) <= 0.01f))
                     {
-                        barrel.Rotate(0, rSpeed * 4f * num4 * num, 0);
+                        barrel.Rotate(0, rSpeed * 4f * side * step, 0);
                     }
                     else
                     {
@@ -454,12 +434,12 @@ public class SentryGun : MonoBehaviour
                 }
                 else
                 {
-                    barrel.Rotate(0, rSpeed * Mathf.Sign(num4) * num, 0);
+                    barrel.Rotate(0, rSpeed * Mathf.Sign(side) * step, 0);
                 }
             }
             // While still turning, the turret may fire once the sideways offset from the last step
             // is 0.3 or less.
-            if (!(Mathf.Abs(num4) <= 0.3f))
+            if (!(Mathf.Abs(side) <= 0.3f))
             {
                 return;
             }
@@ -468,22 +448,22 @@ public class SentryGun : MonoBehaviour
         {
             return;
         }
-        GameObject monsterInFrontDist;
+        GameObject target;
         if (tesla)
         {
-            monsterInFrontDist = monsterScript.GetMonsterTower(barrel.position, gun.range);
+            target = monsterScript.GetMonsterTower(barrel.position, gun.range);
         }
         else if (laser)
         {
-            monsterInFrontDist = monsterScript.GetNearestBoss(barrel.position, gun.range);
+            target = monsterScript.GetNearestBoss(barrel.position, gun.range);
         }
         else
         {
-            monsterInFrontDist = monsterScript.GetMonsterInFrontDist(barrel.position, barrel.forward, gun.range, flamethrower);
+            target = monsterScript.GetMonsterInFrontDist(barrel.position, barrel.forward, gun.range, flamethrower);
         }
-        if (monsterInFrontDist)
+        if (target)
         {
-            StartCoroutine_Auto(Shoot(monsterInFrontDist));
+            StartCoroutine_Auto(Shoot(target));
         }
         else
         {

@@ -45,23 +45,23 @@ public class SetupSoldier : MonoBehaviour
     /// </summary>
     public virtual int GetHP()
     {
-        float num = 1f;
+        float mul = 1f;
         if (SaveWrapper.HasKey("Upgrade229"))
         {
-            num = 2.5f;
+            mul = 2.5f;
         }
         else if (SaveWrapper.HasKey("Upgrade228"))
         {
-            num = 2.2f;
+            mul = 2.2f;
         }
         else if (SaveWrapper.HasKey("Upgrade206"))
         {
-            num = 2f;
+            mul = 2f;
         }
         else if (SaveWrapper.HasKey("Upgrade205"))
         {
-            num = 1.5f;
+            mul = 1.5f;
         }
-        return (int)(HP * num);
+        return (int)(HP * mul);
     }
 }

@@ -301,36 +301,36 @@ public class TeamManager : MonoBehaviour {
 		// members written below.
 		SaveWrapper.SetInt("MCount" + index, memberCount);
 		
-		// num only counts living members, so saved indices are dense from 0 to MCount-1 even when
+		// Only living members are counted, so saved indices are dense from 0 to MCount-1 even when
 		// the member array has gaps. This matches the countdown loop in Load.
-		int num = 0;
+		int saved = 0;
 		for (i = 0; i < member.Length; i++) {
 			if (!aliveMember[i]) continue;
 			GameObject go = member[i];
 			Soldier soldier = (Soldier)go.GetComponent(typeof(Soldier));
 			if (soldier) {
-				SaveWrapper.SetFloat("M" + index + "SX" + num, soldier.spot.transform.position.x);
-				SaveWrapper.SetFloat("M" + index + "SY" + num, soldier.spot.transform.position.y);
-				SaveWrapper.SetFloat("M" + index + "SZ" + num, soldier.spot.transform.position.z);
-				SaveWrapper.SetInt("M" + index + "ST" + num, soldier.GetSoldierType());
-				SaveWrapper.SetInt("M" + index + "SG" + num, soldier.grenades[0]);
-				SaveWrapper.SetInt("M" + index + "SM" + num, soldier.grenades[1]);
-				SaveWrapper.SetInt("M" + index + "SD" + num, soldier.grenades[2]);
-				SaveWrapper.SetInt("M" + index + "SL0" + num, soldier.level);
-				SaveWrapper.SetInt("M" + index + "SL1" + num, soldier.level);
-				SaveWrapper.SetInt("M" + index + "SL2" + num, soldier.level);
+				SaveWrapper.SetFloat("M" + index + "SX" + saved, soldier.spot.transform.position.x);
+				SaveWrapper.SetFloat("M" + index + "SY" + saved, soldier.spot.transform.position.y);
+				SaveWrapper.SetFloat("M" + index + "SZ" + saved, soldier.spot.transform.position.z);
+				SaveWrapper.SetInt("M" + index + "ST" + saved, soldier.GetSoldierType());
+				SaveWrapper.SetInt("M" + index + "SG" + saved, soldier.grenades[0]);
+				SaveWrapper.SetInt("M" + index + "SM" + saved, soldier.grenades[1]);
+				SaveWrapper.SetInt("M" + index + "SD" + saved, soldier.grenades[2]);
+				SaveWrapper.SetInt("M" + index + "SL0" + saved, soldier.level);
+				SaveWrapper.SetInt("M" + index + "SL1" + saved, soldier.level);
+				SaveWrapper.SetInt("M" + index + "SL2" + saved, soldier.level);
 			} else {
 				SentryGun gun = (SentryGun)go.GetComponent(typeof(SentryGun));
 				if (gun) {
-					SaveWrapper.SetFloat("M" + index + "SX" + num, gun.spot.transform.position.x);
-					SaveWrapper.SetFloat("M" + index + "SY" + num, gun.spot.transform.position.y);
-					SaveWrapper.SetFloat("M" + index + "SZ" + num, gun.spot.transform.position.z);
-					SaveWrapper.SetFloat("M" + index + "SA" + num, gun.GetAngle());
-					SaveWrapper.SetInt("M" + index + "ST" + num, gun.GetGunType());
-					SaveWrapper.SetInt("M" + index + "SU" + num, gun.GetUpgrade());
+					SaveWrapper.SetFloat("M" + index + "SX" + saved, gun.spot.transform.position.x);
+					SaveWrapper.SetFloat("M" + index + "SY" + saved, gun.spot.transform.position.y);
+					SaveWrapper.SetFloat("M" + index + "SZ" + saved, gun.spot.transform.position.z);
+					SaveWrapper.SetFloat("M" + index + "SA" + saved, gun.GetAngle());
+					SaveWrapper.SetInt("M" + index + "ST" + saved, gun.GetGunType());
+					SaveWrapper.SetInt("M" + index + "SU" + saved, gun.GetUpgrade());
 				}
 			}
-			num++;
+			saved++;
 		}
 	}
 	
