@@ -155,12 +155,12 @@ public class ImportExport : MonoBehaviour
 
             textCloud.text =  PrintData(stateCloud);
 
-            SetupInportExportButtons();
+            SetupImportExportButtons();
         }
 
         yield break;
     }
-    public void SetupInportExportButtons()
+    public void SetupImportExportButtons()
     {
         buttonExport.SetActive(false);
         buttonImport.SetActive(false);

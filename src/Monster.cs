@@ -67,7 +67,7 @@ public class Monster : MonoBehaviour
 		if (Time.time < burnUntil) Hit(new Vector4(0, 0, 0, burnDamage * Time.deltaTime));
 		TeamManager team = TeamManager.instance;
 		if (dead || IsStopped() || !team) return;
-		GameObject target = team.GetNearestMemeber(transform.position);
+		GameObject target = team.GetNearestMember(transform.position);
 		if (!target) return;
 		Vector3 to = target.transform.position;
 		to.y = transform.position.y;

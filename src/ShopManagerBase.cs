@@ -106,7 +106,7 @@ public class ShopManagerBase : MonoBehaviour
 			SaveWrapper.SetInt("Upgrade241", 1);
 			SaveWrapper.SetInt("Upgrade242", 1);
 			SaveWrapper.SetInt("Upgrade243", 1);
-			if (TeamManager.instance) TeamManager.instance.ActivateRectruitButtons();
+			if (TeamManager.instance) TeamManager.instance.ActivateRecruitButtons();
 		}
 		else if (sku == SKU_UPGR)
 		{
@@ -145,22 +145,22 @@ public class ShopManagerBase : MonoBehaviour
 		else if (sku == SKU_HERO_1)
 		{
 			SaveWrapper.SetInt("Upgrade401", 1);
-			if (TeamManager.instance) TeamManager.instance.ActivateRectruitButtons();
+			if (TeamManager.instance) TeamManager.instance.ActivateRecruitButtons();
 		}
 		else if (sku == SKU_HERO_2)
 		{
 			SaveWrapper.SetInt("Upgrade402", 1);
-			if (TeamManager.instance) TeamManager.instance.ActivateRectruitButtons();
+			if (TeamManager.instance) TeamManager.instance.ActivateRecruitButtons();
 		}
 		else if (sku == SKU_HERO_3)
 		{
 			SaveWrapper.SetInt("Upgrade403", 1);
-			if (TeamManager.instance) TeamManager.instance.ActivateRectruitButtons();
+			if (TeamManager.instance) TeamManager.instance.ActivateRecruitButtons();
 		}
 		else if (sku == SKU_HERO_4)
 		{
 			SaveWrapper.SetInt("Upgrade404", 1);
-			if (TeamManager.instance) TeamManager.instance.ActivateRectruitButtons();
+			if (TeamManager.instance) TeamManager.instance.ActivateRecruitButtons();
 		}
 		else if (sku == SKU_AIRSTRIKE)
 		{
@@ -183,7 +183,7 @@ public class ShopManagerBase : MonoBehaviour
 			SaveWrapper.SetInt("Upgrade141", 1);
 			SaveWrapper.SetInt("Upgrade145", 1);
 			SaveWrapper.SetInt("Upgrade142", 1);
-			if (TeamManager.instance) TeamManager.instance.ActivateRectruitButtons();
+			if (TeamManager.instance) TeamManager.instance.ActivateRecruitButtons();
 		}
 		else if (sku == SKU_TESLA)
 		{
@@ -193,7 +193,7 @@ public class ShopManagerBase : MonoBehaviour
 			SaveWrapper.SetInt("Upgrade152", 1);
 			SaveWrapper.SetInt("Upgrade153", 1);
 			SaveWrapper.SetInt("Upgrade154", 1);
-			if (TeamManager.instance) TeamManager.instance.ActivateRectruitButtons();
+			if (TeamManager.instance) TeamManager.instance.ActivateRecruitButtons();
 		}
 		else if (sku != "gold_in_nomal")
 		{

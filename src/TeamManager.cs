@@ -71,7 +71,7 @@ public class TeamManager : MonoBehaviour {
 	private Bulldozer bulldozer;
 	private APC apc;
 	
-	private int debet = 0;
+	private int overdraft = 0;
 	
 	private float gRangeMin = 2.5f;
 	private float gRangeMax = 20.0f;
@@ -435,7 +435,7 @@ public class TeamManager : MonoBehaviour {
 		if (SaveWrapper.HasKey("Upgrade162")) spotUpgrade2Price = 1000;
 		if (SaveWrapper.HasKey("Upgrade163")) spotUpgrade3Price = 2000;
 		
-		if (SaveWrapper.HasKey("Upgrade93")) debet = 2000; else if (SaveWrapper.HasKey("Upgrade92")) debet = 1000; else if (SaveWrapper.HasKey("Upgrade91")) debet = 500; else debet = 0;
+		if (SaveWrapper.HasKey("Upgrade93")) overdraft = 2000; else if (SaveWrapper.HasKey("Upgrade92")) overdraft = 1000; else if (SaveWrapper.HasKey("Upgrade91")) overdraft = 500; else overdraft = 0;
 		
 		if (SaveWrapper.HasKey("Upgrade24")) zombieCashMul = 1.5f;
 		else if (SaveWrapper.HasKey("Upgrade23")) zombieCashMul = 1.35f;
@@ -511,7 +511,7 @@ public class TeamManager : MonoBehaviour {
 		else spotUpgradeLevel = 1;
 		
 		ActivateAirstrikeButton();
-		ActivateRectruitButtons();
+		ActivateRecruitButtons();
 		
 		// The tutorial runs only in mission index 0 and only when nothing was loaded.
 		if (MissionManager.mIndexD == 0 && Count() < 1) {
@@ -563,7 +563,7 @@ public class TeamManager : MonoBehaviour {
 	}
 	
 	
-	public virtual void ActivateRectruitButtons() {
+	public virtual void ActivateRecruitButtons() {
 		int i;
 		// During the tutorial only button 0 stays visible.
 		if (tutorialStep > 0) {
@@ -778,7 +778,7 @@ public class TeamManager : MonoBehaviour {
 		ShowUpgradeSpotButtons();
 	}
 
-	public virtual GameObject GetNearestMemeber(Vector3 pos) {
+	public virtual GameObject GetNearestMember(Vector3 pos) {
 		if (!spawned) return null;
 		GameObject result = null;
 		// Distances are compared squared and truncated to int. The 90000 start limits the search
@@ -1419,11 +1419,11 @@ public class TeamManager : MonoBehaviour {
 	}
 	
 	/// <summary>
-	/// Spending checks use cash plus debet, so with a debet upgrade the balance may go negative by
-	/// up to debet. Shown cash is still the raw value.
+	/// Spending checks use cash plus overdraft, so with an overdraft upgrade the balance may go
+	/// negative by up to overdraft. Shown cash is still the raw value.
 	/// </summary>
 	public virtual int Cash() {
-		return cash + debet;
+		return cash + overdraft;
 	}
 
 	public virtual bool CanOperateBulldozer() {
@@ -1911,7 +1911,7 @@ public class TeamManager : MonoBehaviour {
 		return true;
 	}
 
-	public virtual IEnumerator DoAirstrake(Vector3 t) {
+	public virtual IEnumerator DoAirstrike(Vector3 t) {
 		AddCash(-airstrikePrice);
 		SFXPlay(sfxAirstike);
 		int i = 15;
@@ -1940,7 +1940,7 @@ public class TeamManager : MonoBehaviour {
 				spotSelect.transform.position = activeSpot.transform.position;
 			} else GrenadeOn(100);
 		} else if (g == 10) {
-			if (CheckGrenadeRanges(t, true)) StartCoroutine(DoAirstrake(t));
+			if (CheckGrenadeRanges(t, true)) StartCoroutine(DoAirstrike(t));
 		} else if (activeMember && CheckGrenadeRanges(t, false)) {
 			grenadeTutorialText.SetActive(false);
 			PlayGrenade();
@@ -2152,7 +2152,7 @@ public class TeamManager : MonoBehaviour {
 		yield return new WaitForSeconds(1);
 		while (locked) yield return null;
 		tutorialStep = 1;
-		ActivateRectruitButtons();
+		ActivateRecruitButtons();
 		StartCoroutine(TutorialMoney());
 		Print();
 		grenadeTutorialText.SetActive(true);
@@ -2210,7 +2210,7 @@ public class TeamManager : MonoBehaviour {
 		yield return new WaitForSeconds(goodTime * 2);
 		
 		tutorialStep = 0;
-		ActivateRectruitButtons();
+		ActivateRecruitButtons();
 		yield break;
 	}
 	
@@ -2237,7 +2237,7 @@ public class TeamManager : MonoBehaviour {
 	
 	public virtual bool CheckSlotPlacement(Vector3 pos) {
 		
-		GameObject nearest = GetNearestMemeber(pos);
+		GameObject nearest = GetNearestMember(pos);
 		if (!nearest) return false;
 		
 		Soldier s = (Soldier)nearest.GetComponent(typeof(Soldier));

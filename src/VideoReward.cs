@@ -58,6 +58,6 @@ public class VideoReward : MonoBehaviour {
 	}
 	
 	public void ShowIronSourceOfferWall() {
-		AdManager.ShowIronSkyOfferWall();
+		AdManager.ShowIronSourceOfferWall();
 	}
 }

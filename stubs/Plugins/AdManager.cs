@@ -22,6 +22,6 @@ public static class AdManager
 	public static bool IsAvailableRewardVideoAd() { return true; }
 	public static void ShowRewardVideoAd(Action rewardCallback) { rewardCallback(); }
 	public static bool IsIronSourceOfferWallAvailable() { return false; }
-	public static void ShowIronSkyOfferWall() { }
+	public static void ShowIronSourceOfferWall() { }
 	public static void LoadedConfigFromNet(string text) { configFromNet = text; }
 }
