@@ -112,8 +112,6 @@ public class ImportExport : MonoBehaviour
 
         stateLocal = SaveLoad.CreateSaveString();
 
-        int[] va = new int[5];
-        SaveLoad.CountSaveData(stateLocal, va);
         textLocal.text = PrintData( stateLocal);
 
         textCloud.text = "?\n?\n?\n?";

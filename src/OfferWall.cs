@@ -60,7 +60,6 @@ public class OfferWall : MonoBehaviour
 		if (Debug.isDebugBuild) Debug.Log("Offercount: " + offersCount);
 		for(int i = 0; i < offersCount; i++)
 		{
-			int ID = i+1;
 			string[] data = offerData[i].Split( "\n"[0] );
 			if(data.Length < 6) continue;
 			for(int j = 0; j < data.Length; j++) data[j] = data[j].TrimEnd(charsToTrim);

@@ -250,7 +250,7 @@ public class SentryGun : MonoBehaviour
         {
             return false;
         }
-        if (!(Vector3.SqrMagnitude(vtarget - pos) <= 2))
+        if (Vector3.SqrMagnitude(vtarget - pos) > 2)
         {
             vtarget = pos;
             return false;
@@ -379,7 +379,7 @@ public class SentryGun : MonoBehaviour
 
         busy = true;
         // Idle wait is capped at 0.5 s: gun.delay when it is 0.5 or less, otherwise 0.5.
-        if (!(gun.delay <= 0.5f))
+        if (gun.delay > 0.5f)
         {
             yield return new WaitForSeconds(0.5f);
         }
@@ -423,7 +423,7 @@ public class SentryGun : MonoBehaviour
                 // turning stops below 0.01. Otherwise it turns at full speed toward that side.
                 if (ahead >= 0 && Mathf.Abs(side) <= 0.25f)
                 {
-                    if (!(Mathf.Abs(side) <= 0.01f))
+                    if (Mathf.Abs(side) > 0.01f)
                     {
                         barrel.Rotate(0, rSpeed * 4f * side * step, 0);
                     }
@@ -439,7 +439,7 @@ public class SentryGun : MonoBehaviour
             }
             // While still turning, the turret may fire once the sideways offset from the last step
             // is 0.3 or less.
-            if (!(Mathf.Abs(side) <= 0.3f))
+            if (Mathf.Abs(side) > 0.3f)
             {
                 return;
             }
@@ -479,7 +479,7 @@ public class SentryGun : MonoBehaviour
     {
         // A value below 1 means not yet worked out. After the first call it is at least 4, so the
         // upgrade checks and freezeRange are set only once.
-        if (!(maxFreezeTime >= 1))
+        if (maxFreezeTime < 1)
         {
             if (UpgradeManager.Has(234))
             {

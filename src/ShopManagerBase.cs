@@ -738,7 +738,7 @@ public class ShopManagerBase : MonoBehaviour
 		desc.BB10_InAppPurchaseAPI = InAppPurchaseAPIs.BlackBerryWorld;
 		desc.BB10_BlackBerryWorld_InAppIDs = inAppIDs;
 		desc.iOS_InAppPurchaseAPI = InAppPurchaseAPIs.AppleStore;
-		desc.iOS_AppleStore_InAppIDs = inAppIDs; ;
+		desc.iOS_AppleStore_InAppIDs = inAppIDs;
 		desc.iOS_AppleStore_SharedSecretKey = string.Empty;
 		desc.OSX_InAppPurchaseAPI = InAppPurchaseAPIs.AppleStore_Mac;
 		desc.OSX_OSXNative_InAppIDs = inAppIDs;

@@ -74,7 +74,6 @@ public class TranslateUpdater : MonoBehaviour
 			
 			Debug.Log("Download languages succeded: "+ www.text);          
 		
-			string lanText = www.text;
 			// Expected format is entries split by ';', fields by ','. An entry with fewer than
 			// three fields is skipped; a non-numeric version throws and stops the whole load.
 			string[] languageList = www.text.Split(";"[0]);
